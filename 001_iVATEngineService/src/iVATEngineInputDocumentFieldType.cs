@@ -1,0 +1,13 @@
+namespace iVATEngineService
+{
+	/// <summary>
+	/// Fields that can be read from an engine input document.
+	/// </summary>
+	public enum iVATEngineInputDocumentFieldType
+	{
+		documentType,
+		vatRate,
+		invoiceNumber,
+		callerReferenceId
+	}
+}

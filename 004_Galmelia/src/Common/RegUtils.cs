@@ -1,0 +1,69 @@
+using Microsoft.Win32;
+using System.Data;
+using System.Data.OleDb;
+
+namespace Galmelia.Common
+{
+	public class RegUtils
+	{
+		public RegUtils()
+		{
+		}
+
+		public static bool WriteSettingToRegistry(RegistryKey RootKey, string RegPath, string KeyName, object KeyValue)
+		{
+			try
+			{
+				RegistryKey registryKey = RootKey.OpenSubKey(RegPath, writable: true);
+				if (registryKey != null)
+				{
+					registryKey.SetValue(KeyName, KeyValue);
+					return true;
+				}
+				return false;
+			}
+			catch
+			{
+				return false;
+			}
+		}
+
+		public static int ReadIntegerRegistrySetting(RegistryKey RootKey, string RegPath, string KeyName, int DefaultValue)
+		{
+			// The read always uses LocalMachine, while a missing value is written under RootKey.
+			// If those differ, the second GetValue can still be null.
+			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(RegPath);
+			try
+			{
+				if (registryKey.GetValue(KeyName) == null)
+				{
+					WriteSettingToRegistry(RootKey, RegPath, KeyName, DefaultValue);
+				}
+				// A missing key, a non-int value or a failed write all give -1.
+				return (int)registryKey.GetValue(KeyName);
+			}
+			catch
+			{
+				return -1;
+			}
+		}
+
+		public static string ReadStringRegistrySetting(RegistryKey RootKey, string RegPath, string KeyName, string DefaultValue)
+		{
+			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(RegPath);
+			try
+			{
+				if (registryKey.GetValue(KeyName) == null)
+				{
+					WriteSettingToRegistry(RootKey, RegPath, KeyName, DefaultValue);
+				}
+				// Any failure gives an empty string.
+				return registryKey.GetValue(KeyName).ToString();
+			}
+			catch
+			{
+				return "";
+			}
+		}
+    }
+}

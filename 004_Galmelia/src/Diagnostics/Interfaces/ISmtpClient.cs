@@ -1,0 +1,9 @@
+using System.Net.Mail;
+
+namespace Galmelia.Diagnostics.Interfaces
+{
+    public interface ISmtpClient
+    {
+        void Send(MailMessage message);
+    }
+}
