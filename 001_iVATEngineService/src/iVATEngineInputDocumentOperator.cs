@@ -210,7 +210,7 @@ namespace iVATEngineService
                     return;
                 }
 
-                if (itemResponse.ResponseType == EngineItemResponseType.AnalysisResult)
+                if (itemResponse.ResponseType == EngineItemAnalysisResultType.AnalysisResult)
                 {
                     Trace.WriteLine("AnalysisResult found");
                     // Only analysis results are saved for reporting. Other response types are

@@ -5,18 +5,13 @@ namespace Galmelia.Data
 	/// <summary>
 	/// Contains utility methods for retrieving values from IDataReader instances
 	/// </summary>
-	public class DataReaderUtils
+	public static class DataReaderUtils
 	{
-		public DataReaderUtils()
-		{
-            
-		}
-
 		/// <summary>
 		/// Each getter maps DBNull to a type default: "" for strings, 0 for numbers and false for
 		/// booleans. A NULL therefore can't be told apart from a real zero or empty value.
 		/// </summary>
-		public static string GetStringFromDataReader(IDataReader dataReader, string columnName)
+		public static string GetStringFromDataReader(this IDataReader dataReader, string columnName)
 		{
 			int ordinal = dataReader.GetOrdinal( columnName);
 
@@ -30,7 +25,7 @@ namespace Galmelia.Data
             }
 		}
 
-		public static int GetIntegerFromDataReader(IDataReader dataReader, string columnName)
+		public static int GetIntegerFromDataReader(this IDataReader dataReader, string columnName)
 		{
 			int ordinal = dataReader.GetOrdinal( columnName);
 

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Data;
 
 using Galmelia.Globalization.Enums;
-using Galmelia.Globalization.Exceptions;
 
 namespace Galmelia.Globalization
 {

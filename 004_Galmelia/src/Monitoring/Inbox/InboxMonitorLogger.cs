@@ -3,10 +3,6 @@ using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Web;
 using System.Xml.Serialization;
-using Galmelia.Business;
-using Galmelia.Repository.EF;
-using Galmelia.Core.Enums;
-using Galmelia.Core.BaseClasses;
 
 namespace Galmelia.Monitoring.Inbox
 {

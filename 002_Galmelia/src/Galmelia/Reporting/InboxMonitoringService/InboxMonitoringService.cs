@@ -4,9 +4,6 @@ using System.Diagnostics;
 using System.ServiceProcess;
 using System.Timers;
 using Galmelia.Diagnostics;
-using Galmelia.IO;
-using Galmelia.Net;
-using Galmelia.Reporting.General;
 
 namespace Galmelia.Reporting.InboxMonitoringService {
     public class InboxMonitoringService : ServiceBase, IMonitoringService {

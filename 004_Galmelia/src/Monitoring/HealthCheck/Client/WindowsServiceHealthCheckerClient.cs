@@ -7,13 +7,6 @@ namespace Galmelia.Monitoring.HealthCheck.Client
 	using Galmelia.Monitoring.HealthCheck.Interfaces;
 
 
-	#region WindowsServiceHealhChecker Delegates
-
-	public delegate IServiceHealthChecker HookUpWindowsServiceHealthChecker(string remotingAddress, string name);
-
-	#endregion
-
-
 	/// <summary>
 	/// Holds the remote checker for one named service and starts a fresh search whenever a remoting
 	/// call fails or no checker is held yet.
