@@ -12,7 +12,7 @@ using Galmelia.Licensing.Sheriff.Service;
 namespace Galmelia.Licensing.Sheriff.Data
 {
 	/// <summary>
-	/// Reads licence reference codes from the "Client Ref Codes" table through OLE DB.
+	/// Reads licence reference codes from the "Client Ref Codes" table.
 	/// </summary>
 	public class SheriffDataModule : ISheriffDataAccess
 	{
@@ -117,7 +117,7 @@ namespace Galmelia.Licensing.Sheriff.Data
                             , DateTerminated    = dataReader.GetString(dataReader.GetOrdinal("Date Terminated"))
                             , UsersLimit        = dataReader.GetInt32(dataReader.GetOrdinal("Users Limit"))
                             , AccessLimit       = dataReader.GetInt32(dataReader.GetOrdinal("Access Limit"))
-                            , ExtraKey          = DataReaderUtils.GetStringFromDataReader(dataReader as OleDbDataReader, "Extra Key")
+                            , ExtraKey          = DataReaderUtils.GetStringFromDataReader(dataReader, "Extra Key")
                             , Origin            = dataReader.GetInt32(dataReader.GetOrdinal("Origin"))
                             , DateModified      = dataReader.GetString(dataReader.GetOrdinal("DateModified"))
                             , AdminUser         = dataReader.GetInt32(dataReader.GetOrdinal("AdminUser"))
