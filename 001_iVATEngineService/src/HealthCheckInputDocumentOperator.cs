@@ -59,7 +59,7 @@ namespace iVATEngineService
             {
                 if (!m_Disposed)
                 {
-                    if (m_EngineFactory != null)
+                    if (m_EngineFactory != null && System.Runtime.InteropServices.Marshal.IsComObject(m_EngineFactory))
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(m_EngineFactory);
 
                     // After disposal AnalyseDocument fails with NullReferenceException.

@@ -21,7 +21,8 @@ namespace iVATEngineService
             // again after an explicit call.
             if(!isDisposed)
             {
-                Marshal.ReleaseComObject(m_ComEngineFactory);
+                if (Marshal.IsComObject(m_ComEngineFactory))
+                    Marshal.ReleaseComObject(m_ComEngineFactory);
                 isDisposed = true;
             }
         }

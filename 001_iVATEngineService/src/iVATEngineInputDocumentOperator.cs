@@ -49,7 +49,7 @@ namespace iVATEngineService
             {
                 if (!m_Disposed)
                 {
-                    if (m_EngineFactory != null)
+                    if (m_EngineFactory != null && System.Runtime.InteropServices.Marshal.IsComObject(m_EngineFactory))
                         System.Runtime.InteropServices.Marshal.ReleaseComObject(m_EngineFactory);
                     m_EngineFactory = null;
                     m_Disposed = true;
