@@ -30,9 +30,7 @@ namespace Galmelia.Common
 
 		public static int ReadIntegerRegistrySetting(RegistryKey RootKey, string RegPath, string KeyName, int DefaultValue)
 		{
-			// The read always uses LocalMachine, while a missing value is written under RootKey.
-			// If those differ, the second GetValue can still be null.
-			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(RegPath);
+			RegistryKey registryKey = RootKey.OpenSubKey(RegPath);
 			try
 			{
 				if (registryKey.GetValue(KeyName) == null)
@@ -50,7 +48,7 @@ namespace Galmelia.Common
 
 		public static string ReadStringRegistrySetting(RegistryKey RootKey, string RegPath, string KeyName, string DefaultValue)
 		{
-			RegistryKey registryKey = Registry.LocalMachine.OpenSubKey(RegPath);
+			RegistryKey registryKey = RootKey.OpenSubKey(RegPath);
 			try
 			{
 				if (registryKey.GetValue(KeyName) == null)

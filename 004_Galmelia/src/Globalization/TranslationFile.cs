@@ -105,7 +105,7 @@ namespace Galmelia.Globalization
                                     // The two Substring calls together drop the first character
                                     // and the last character of the field.
                                     aText = aText.Substring(1, aText.Length - 1);
-                                    aText = aText.Substring(0, aText.Length - 2);
+                                    aText = aText.Substring(0, aText.Length - 1);
                                     aText = aText.Replace("\"\"", "\"");
                                 }
                                 // The third field is stored at Translations[0], so a file column
