@@ -26,6 +26,7 @@ namespace Galmelia.Monitoring.HealthCheck
 				healthGuid = Guid.NewGuid().ToString();
 
 				engineService = new EngineService();
+				engineService.Url = Address;
 
 				// A fresh GUID per call ensures that the echo check cannot pass on a stale or
 				// cached reply.
