@@ -76,10 +76,6 @@ namespace SqlServer
 
         private static string TranslateToken(string token)
         {
-            if (string.Equals(token, "@@IDENTITY", StringComparison.OrdinalIgnoreCase))
-            {
-                return "last_insert_rowid()";
-            }
             // nvarchar(max), varchar(max), varbinary(max): SQLite takes no length.
             return Regex.Replace(token, @"\s*\(\s*max\s*\)$", "", RegexOptions.IgnoreCase);
         }

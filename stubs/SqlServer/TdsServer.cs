@@ -142,21 +142,30 @@ namespace SqlServer
                 while ((type = ReadMessage(out message, out status)) != 0)
                 {
                     // RESETCONNECTION: a pooled connection is handed to a new user.
-                    if ((status & 0x18) != 0 && m_TransactionId != 0)
+                    if ((status & 0x08) != 0 && m_TransactionId != 0)
                     {
                         Execute("ROLLBACK");
                         m_TransactionId = 0;
                     }
                     TdsWriter response = new TdsWriter();
-                    switch (type)
+                    try
                     {
-                        case PreLogin: WritePreLogin(response); break;
-                        case Login7: WriteLogin(response, message); break;
-                        case SqlBatch: RunBatch(response, message); break;
-                        case Rpc: RunRpc(response, message); break;
-                        case TransactionManager: RunTransaction(response, message); break;
-                        case Attention: WriteDone(response, TokenDone, DoneAttention, 0, 0); break;
-                        default: throw new InvalidDataException("TDS message type " + type + " is not supported");
+                        switch (type)
+                        {
+                            case PreLogin: WritePreLogin(response); break;
+                            case Login7: WriteLogin(response, message); break;
+                            case SqlBatch: RunBatch(response, message); break;
+                            case Rpc: RunRpc(response, message); break;
+                            case TransactionManager: RunTransaction(response, message); break;
+                            case Attention: WriteDone(response, TokenDone, DoneAttention, 0, 0); break;
+                            default: throw new InvalidDataException("TDS message type " + type + " is not supported by the stand-in.");
+                        }
+                    }
+                    catch (Exception e)
+                    {
+                        response = new TdsWriter();
+                        WriteError(response, 50000, e.Message);
+                        WriteDone(response, TokenDone, DoneError, 0, 0);
                     }
                     Send(response.ToArray());
                 }
@@ -258,7 +267,7 @@ namespace SqlServer
 
         private void WriteLogin(TdsWriter w, byte[] login)
         {
-            int packetSize = BitConverter.ToInt32(login, 8);
+            int packetSize = Math.Max(BitConverter.ToInt32(login, 8), 512);
             string database = Encoding.Unicode.GetString(login, BitConverter.ToUInt16(login, 68), 2 * BitConverter.ToUInt16(login, 70));
             if (database.Length == 0)
             {
