@@ -27,21 +27,23 @@ namespace Galmelia.Tests.Data
 
         public SqlServerFixture()
         {
-            string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(root, "iVAT.slnx")))
+            RepoRoot = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(RepoRoot, "iVAT.slnx")))
             {
-                root = Path.GetDirectoryName(root.TrimEnd('/'));
+                RepoRoot = Path.GetDirectoryName(RepoRoot.TrimEnd('/'));
             }
             m_Server = new SqlServer.TdsServer(m_DatabaseFile, 0);
             foreach (string script in Scripts)
             {
-                m_Server.RunScript(Path.Combine(root, script));
+                m_Server.RunScript(Path.Combine(RepoRoot, script));
             }
             m_Server.Start();
             ConnectionString = "Data Source=127.0.0.1," + m_Server.Port + ";Initial Catalog=iVAT;User ID=sa;Password=sa";
         }
 
         public string ConnectionString { get; private set; }
+
+        public string RepoRoot { get; private set; }
 
         public void Insert(string table, params object[] values)
         {
