@@ -48,6 +48,10 @@ namespace SqlServer
                 server.RunScript(args[i]);
                 Console.WriteLine("ran " + args[i]);
             }
+            if (!isNew && args.Length > 2)
+            {
+                Console.WriteLine(args[0] + " exists: the scripts are not run");
+            }
             server.Start();
             Console.WriteLine("SQL Server stand-in on 127.0.0.1," + server.Port + " for " + server.m_DatabaseFile);
             Thread.Sleep(Timeout.Infinite);
