@@ -27,7 +27,7 @@ namespace System.ServiceProcess
 
 	public class ServiceController
 	{
-		public const string StateFileVariable = "SCM_STATE_FILE";
+		private const string StateFileVariable = "SCM_STATE_FILE";
 
 		public ServiceController()
 		{
