@@ -19,6 +19,7 @@ namespace SqlServer
         /// </summary>
         public static List<string> Translate(string batch)
         {
+            batch = TranslateEntityFramework(batch);
             List<string> statements = new List<string>();
             StringBuilder current = new StringBuilder();
             int i = 0;
@@ -59,6 +60,31 @@ namespace SqlServer
             return statements;
         }
 
+        // Entity Framework's SQL for SQL Server: the dbo schema, INSERT without INTO, an INSERT and
+        // the SELECT of the new identity in one batch without ';', @@ROWCOUNT, scope_identity(),
+        // N'' literals, identity columns (a SQLite rowid) and SELECT TOP (n).
+        private static readonly Regex[] EfPatterns =
+        {
+            new Regex(@"\[dbo\]\.", RegexOptions.IgnoreCase),
+            new Regex(@"\bINSERT\s+(?!INTO\b)", RegexOptions.IgnoreCase),
+            new Regex(@"(\bVALUES\s*\((?:[^()']|'[^']*')*\))\s+(?=SELECT\b)", RegexOptions.IgnoreCase),
+            new Regex(@"@@ROWCOUNT\b", RegexOptions.IgnoreCase),
+            new Regex(@"\bscope_identity\(\)", RegexOptions.IgnoreCase),
+            new Regex(@"\bN'"),
+            new Regex(@"\bint\s+IDENTITY\s*\(\s*1\s*,\s*1\s*\)", RegexOptions.IgnoreCase),
+        };
+        private static readonly string[] EfReplacements = { "", "INSERT INTO ", "$1;\n", "changes()", "last_insert_rowid()", "'", "INTEGER" };
+        private static readonly Regex TopToLimit = new Regex(@"^(SELECT)\s+TOP\s*\(\s*(\d+)\s*\)(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
+
+        private static string TranslateEntityFramework(string batch)
+        {
+            for (int i = 0; i < EfPatterns.Length; i++)
+            {
+                batch = EfPatterns[i].Replace(batch, EfReplacements[i]);
+            }
+            return batch;
+        }
+
         private static bool IsLineStart(string text, int index)
         {
             int lineStart = text.LastIndexOf('\n', Math.Max(index - 1, 0)) + 1;
@@ -69,7 +95,7 @@ namespace SqlServer
         {
             if (current.ToString().Trim().Length > 0)
             {
-                statements.Add(current.ToString().Trim());
+                statements.Add(TopToLimit.Replace(current.ToString().Trim(), "$1$3 LIMIT $2"));
             }
             current.Length = 0;
         }
