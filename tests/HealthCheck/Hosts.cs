@@ -9,7 +9,7 @@ namespace Galmelia.Tests.HealthCheck
 {
     /// <summary>
     /// A new application domain whose .config file holds the given text, as a program with that
-    /// App.config; a body run in it reads its values with Arg(i).
+    /// App.config.
     /// </summary>
     internal sealed class ConfiguredDomain : IDisposable
     {
@@ -17,24 +17,30 @@ namespace Galmelia.Tests.HealthCheck
 
         public readonly AppDomain Domain;
 
-        public ConfiguredDomain(string configXml, params object[] args)
+        public ConfiguredDomain(string configXml)
         {
             File.WriteAllText(m_ConfigFile, configXml);
             Domain = AppDomain.CreateDomain("HealthCheckTest", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = m_ConfigFile });
-            Domain.SetData("args", args);
         }
 
-        public static void Run(string configXml, CrossAppDomainDelegate body, params object[] args)
+        public void Run(CrossAppDomainDelegate body)
         {
-            using (ConfiguredDomain domain = new ConfiguredDomain(configXml, args))
+            Domain.DoCallBack(new Guarded { Body = body }.Run);
+        }
+
+        /// <summary>
+        /// Carries a failure of the body back as text, since xunit's exceptions do not serialize.
+        /// </summary>
+        [Serializable]
+        private class Guarded
+        {
+            public CrossAppDomainDelegate Body;
+
+            public void Run()
             {
-                domain.Domain.DoCallBack(body);
+                try { Body(); }
+                catch (Exception e) { throw new Exception(e.ToString()); }
             }
-        }
-
-        public static T Arg<T>(int index)
-        {
-            return (T)((object[])AppDomain.CurrentDomain.GetData("args"))[index];
         }
 
         public void Dispose()

@@ -31,7 +31,8 @@ namespace Galmelia.Tests.HealthCheck
             using (SmtpSink smtp = new SmtpSink())
             {
                 string log = Path.Combine(smtp.Folder, "trace.log");
-                ConfiguredDomain.Run(string.Format(Config, log, smtp.Port), () =>
+                using (ConfiguredDomain program = new ConfiguredDomain(string.Format(Config, log, smtp.Port)))
+                program.Run(() =>
                 {
                     TraceSource source = TraceSourceSingleton.GetInstance("Galmelia.Tests");
                     Assert.Same(source, TraceSourceSingleton.GetInstance("GALMELIA.TESTS"));

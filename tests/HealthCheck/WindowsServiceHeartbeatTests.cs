@@ -60,7 +60,7 @@ namespace Galmelia.Tests.HealthCheck
             using (ConfiguredDomain host = new ConfiguredDomain(Config))
             {
                 // The monitoring host's part: the factory marshalled on a free loopback TCP port.
-                host.Domain.DoCallBack(() =>
+                host.Run(() =>
                 {
                     TcpChannel channel = new TcpChannel(new Hashtable { { "port", 0 }, { "bindTo", "127.0.0.1" } }, null, null);
                     ChannelServices.RegisterChannel(channel, false);
