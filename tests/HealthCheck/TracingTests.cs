@@ -32,13 +32,15 @@ namespace Galmelia.Tests.HealthCheck
             {
                 string log = Path.Combine(smtp.Folder, "trace.log");
                 using (ConfiguredDomain program = new ConfiguredDomain(string.Format(Config, log, smtp.Port)))
-                program.Run(() =>
                 {
-                    TraceSource source = TraceSourceSingleton.GetInstance("Galmelia.Tests");
-                    Assert.Same(source, TraceSourceSingleton.GetInstance("GALMELIA.TESTS"));
-                    source.TraceEvent(TraceEventType.Warning, 7, "inbox folder missing");
-                    source.Close();
-                });
+                    program.Run(() =>
+                    {
+                        TraceSource source = TraceSourceSingleton.GetInstance("Galmelia.Tests");
+                        Assert.Same(source, TraceSourceSingleton.GetInstance("GALMELIA.TESTS"));
+                        source.TraceEvent(TraceEventType.Warning, 7, "inbox folder missing");
+                        source.Close();
+                    });
+                }
 
                 Assert.Matches(new Regex(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d  Galmelia.Tests Warning: 7 : inbox folder missing\r?$", RegexOptions.Multiline), File.ReadAllText(log));
                 string mail = Assert.Single(smtp.Mails());
