@@ -6,6 +6,7 @@
 # Settings (environment, with defaults): ENGINE_HTTP_PORT=8180, ENGINE_FASTCGI_PORT=9180,
 # ENGINE_SITE_DIR=/tmp/ivat-engine-site, ENGINE_BIN_DIR=<this folder>/bin/Debug/net48.
 set -euo pipefail
+export PATH="$PATH:/usr/sbin:/sbin"
 here="$(cd "$(dirname "$0")" && pwd)"
 http_port="${ENGINE_HTTP_PORT:-8180}"
 fastcgi_port="${ENGINE_FASTCGI_PORT:-9180}"
@@ -72,9 +73,14 @@ EOF
 echo $! > "$run/fastcgi.pid"
 nginx -e "$site/logs/nginx-error.log" -c "$run/nginx.conf" > "$site/logs/nginx.log" 2>&1 < /dev/null &
 
+# The WSDL answers once the host has loaded the service (bash's /dev/tcp, so curl is not needed).
+wsdl_answers() {
+    ( exec 3<>"/dev/tcp/127.0.0.1/$http_port" && printf 'GET /EngineService.asmx?WSDL HTTP/1.0\r\n\r\n' >&3 \
+        && read -r -t 60 status <&3 && [[ "$status" == *" 200 "* ]] ) 2>/dev/null
+}
 url="http://127.0.0.1:$http_port/EngineService.asmx"
 for _ in $(seq 1 120); do
-    if curl -sf -o /dev/null "$url?WSDL"; then
+    if wsdl_answers; then
         echo "engine service answers at $url (WSDL: $url?WSDL); logs in $site/logs"
         exit 0
     fi
