@@ -39,16 +39,18 @@ namespace Galmelia.Tests.EngineService
             HttpContext.Current = new HttpContext(new HttpRequest(String.Empty, "http://127.0.0.1/EngineService.asmx", String.Empty), new HttpResponse(TextWriter.Null));
         }
 
-        // Under Mono the first HttpRequest starts System.Web's runtime, which swaps in the web
-        // configuration system; outside a hosted site that fails on every read, for every test.
-        // The client configuration system is kept instead, with appSettings that the tests can set.
+        // Under Mono the first HttpRequest (here or in any other test) starts System.Web's runtime,
+        // which swaps in the web configuration system; outside a hosted site that fails on every
+        // read, for every test. A client configuration system is put in instead, with appSettings
+        // that the tests can set.
         private static NameValueCollection InstallConfigSystem()
         {
+            new HttpRequest(String.Empty, "http://127.0.0.1/", String.Empty);
             FieldInfo field = typeof(ConfigurationManager).GetField("configSystem", BindingFlags.NonPublic | BindingFlags.Static)
                 ?? typeof(ConfigurationManager).GetField("s_configSystem", BindingFlags.NonPublic | BindingFlags.Static);
-            NameValueCollection settings = new NameValueCollection(ConfigurationManager.AppSettings);
-            IInternalConfigSystem clientConfigSystem = (IInternalConfigSystem)field.GetValue(null);
-            new HttpRequest(String.Empty, "http://127.0.0.1/", String.Empty);
+            IInternalConfigSystem clientConfigSystem = (IInternalConfigSystem)Activator.CreateInstance(
+                typeof(ConfigurationManager).Assembly.GetType("System.Configuration.ClientConfigurationSystem"), true);
+            NameValueCollection settings = new NameValueCollection((NameValueCollection)clientConfigSystem.GetSection("appSettings"));
             field.SetValue(null, new TestConfigSystem(clientConfigSystem, settings));
             return settings;
         }
