@@ -72,7 +72,7 @@ namespace Galmelia.Tests.HealthCheck
         [Fact]
         public void ClientCallsEngineService()
         {
-            EngineService client = new EngineService { Url = m_Engine.Url };
+            Galmelia.IvatEngineService.EngineService client = new Galmelia.IvatEngineService.EngineService { Url = m_Engine.Url };
             XmlDocument response = new XmlDocument();
             response.LoadXml(client.AnalyseDocument("<iVATEngineInput><Supplier><Name>Acme</Name><Country>NL</Country></Supplier>" +
                 "<Customer><Name>Kunde</Name><Country>DE</Country><VATNumberCustomer><VATNumber>DE1</VATNumber></VATNumberCustomer></Customer>" +
