@@ -76,7 +76,7 @@ namespace Galmelia.Tests.EngineWarehouse
             m_Database.Insert("[invoice filenames register]", "sv100.xml");
             m_Database.Insert("[error log]", "failed sv200.xml");
 
-            int[] status = WebApplication.Run(Settings, () => new[] { "sv100", "sv200", "sv300" }.Select(reference => new EngineService().GetDocumentReportStatus(reference)).ToArray());
+            int[] status = WebApplication.Run(Settings, () => new[] { "sv100", "sv200", "sv300" }.Select(reference => new iVATEngineService.EngineService().GetDocumentReportStatus(reference)).ToArray());
 
             Assert.Equal(new[] { 1, 2, 0 }, status);
         }
@@ -89,7 +89,7 @@ namespace Galmelia.Tests.EngineWarehouse
             warehouse.StoreProcessedXMLFile(DateTime.Now, "<in/>", "<out/>");
             Assert.Equal(1, m_Database.Scalar("SELECT max(ID) - min(ID) FROM EngineTransactionLog WHERE InputXML = '<in/>'"));
 
-            WebApplication.Run(Settings, () => { new EngineService().ClearLogTable(); return 0; });
+            WebApplication.Run(Settings, () => { new iVATEngineService.EngineService().ClearLogTable(); return 0; });
 
             Assert.Equal(0, m_Database.Scalar("SELECT count(*) FROM EngineTransactionLog"));
         }
