@@ -28,7 +28,7 @@ namespace Galmelia.Monitoring.Inbox
         {
            
             string codeBase = Assembly.GetExecutingAssembly().CodeBase;
-            codeBase = Regex.Replace(codeBase, "file:///", string.Empty);
+            codeBase = new Uri(codeBase).LocalPath;
             codeBase = Regex.Replace(codeBase, "/", "\\");
                         
             string instancesSettingsPath = Path.GetDirectoryName(codeBase);

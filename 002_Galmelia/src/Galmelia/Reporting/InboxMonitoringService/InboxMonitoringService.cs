@@ -58,7 +58,7 @@ namespace Galmelia.Reporting.InboxMonitoringService {
             // Tracing is set up first, so the start message is written before anything the
             // controller does.
             m_TraceSource = TraceSourceSingleton.GetInstance("InboxMonitoringService");
-            m_TraceSource.TraceInformation("Starting iVAT Inbox Monitoring Service");
+            m_TraceSource.TraceEvent(TraceEventType.Information, 0, "Starting iVAT Inbox Monitoring Service");
             m_ServiceController = new InboxMonitoringServiceController(this);
             m_ServiceController.Start();           
         }
@@ -70,7 +70,7 @@ namespace Galmelia.Reporting.InboxMonitoringService {
             if (StopServiceRequested != null) {
                 StopServiceRequested(this, null);
             }
-            m_TraceSource.TraceInformation("Stop service");
+            m_TraceSource.TraceEvent(TraceEventType.Information, 0, "Stop service");
             m_TraceSource.Flush();
             m_TraceSource.Close();
         }
