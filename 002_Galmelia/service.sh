@@ -13,7 +13,7 @@ start)
 	cp "$root/stubs/RCCL/bin/Debug/net48/RCCL.exe" "$dir/"
 	MONO_IOMAP=all nohup mono /usr/lib/mono/4.5/mono-service.exe -l:"$dir/service.lock" -d:"$dir" \
 		"$root/002_Galmelia/bin/Debug/net48/Reporting Inbox Monitoring Service.exe" >>"$dir/log/mono-service.out" 2>&1 &
-	sleep 3
+	sleep 5
 	if kill -0 $! 2>/dev/null; then
 		echo "started, pid $!, working folder $dir"
 	else
@@ -22,7 +22,11 @@ start)
 	fi
 	;;
 stop)
-	kill -TERM "$(cat "$dir/service.lock")"
+	pid=$(cat "$dir/service.lock")
+	kill -TERM "$pid"
+	while kill -0 "$pid" 2>/dev/null; do sleep 1; done
+	rm -f "$dir/service.lock"
+	echo "stopped"
 	;;
 *)
 	echo "usage: $0 start|stop" >&2

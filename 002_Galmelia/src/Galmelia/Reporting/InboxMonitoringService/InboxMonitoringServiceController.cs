@@ -94,8 +94,6 @@ namespace Galmelia.Reporting.InboxMonitoringService
 			{
 				m_MonitoringService.Stop();
 			}
-
-			m_MonitoringServiceStopping = false;
 		}
 
 		private void InboxMonitorFailed(object sender, InboxMonitorFailedEventArgs e)
