@@ -21,6 +21,7 @@ namespace RCCL
 			string inbox = Path.GetFullPath(args[0]);
 			string processed = args.Length > 1 ? args[1] : Path.Combine(Path.GetDirectoryName(inbox.TrimEnd('/', '\\')), "processed");
 			Directory.CreateDirectory(processed);
+			Console.WriteLine("RCCL: draining " + inbox);
 
 			foreach (string file in Directory.GetFiles(inbox))
 			{
