@@ -9,7 +9,7 @@ namespace Galmelia.Tests.HealthCheck
 {
     /// <summary>
     /// A new application domain whose .config file holds the given text, as a program with that
-    /// App.config; a body run in it reads its values with Arg(i).
+    /// App.config.
     /// </summary>
     internal sealed class ConfiguredDomain : IDisposable
     {
@@ -17,24 +17,30 @@ namespace Galmelia.Tests.HealthCheck
 
         public readonly AppDomain Domain;
 
-        public ConfiguredDomain(string configXml, params object[] args)
+        public ConfiguredDomain(string configXml)
         {
             File.WriteAllText(m_ConfigFile, configXml);
             Domain = AppDomain.CreateDomain("HealthCheckTest", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = m_ConfigFile });
-            Domain.SetData("args", args);
         }
 
-        public static void Run(string configXml, CrossAppDomainDelegate body, params object[] args)
+        public void Run(CrossAppDomainDelegate body)
         {
-            using (ConfiguredDomain domain = new ConfiguredDomain(configXml, args))
+            Domain.DoCallBack(new Guarded { Body = body }.Run);
+        }
+
+        /// <summary>
+        /// Carries a failure of the body back as text, since xunit's exceptions do not serialize.
+        /// </summary>
+        [Serializable]
+        private class Guarded
+        {
+            public CrossAppDomainDelegate Body;
+
+            public void Run()
             {
-                domain.Domain.DoCallBack(body);
+                try { Body(); }
+                catch (Exception e) { throw new Exception(e.ToString()); }
             }
-        }
-
-        public static T Arg<T>(int index)
-        {
-            return (T)((object[])AppDomain.CurrentDomain.GetData("args"))[index];
         }
 
         public void Dispose()
@@ -87,6 +93,51 @@ namespace Galmelia.Tests.HealthCheck
             m_Process.Kill();
             m_Process.WaitForExit();
             Directory.Delete(Folder, true);
+        }
+    }
+
+    /// <summary>
+    /// The engine web service started by its script (nginx + fastcgi-mono-server4) on free loopback
+    /// ports, in a site folder of its own.
+    /// </summary>
+    public sealed class EngineServiceHost : IDisposable
+    {
+        private readonly string m_Site = Path.Combine(Path.GetTempPath(), "ivat-engine-hc-" + Guid.NewGuid().ToString("N"));
+        private readonly int m_Port = ConfiguredDomain.FreePort();
+
+        public string Url
+        {
+            get { return "http://127.0.0.1:" + m_Port + "/EngineService.asmx"; }
+        }
+
+        public EngineServiceHost()
+        {
+            if (Script("") != 0)
+                throw new InvalidOperationException("the engine service did not start, see " + m_Site + "/logs");
+        }
+
+        private int Script(string argument)
+        {
+            // The tests run from tests/bin/CONFIGURATION/net48, the engine's assemblies are in
+            // 001_iVATEngineService/bin/CONFIGURATION/net48.
+            DirectoryInfo bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
+            string root = bin.Parent.Parent.Parent.Parent.FullName;
+            ProcessStartInfo start = new ProcessStartInfo("bash", "001_iVATEngineService/start-engine-service.sh " + argument) { UseShellExecute = false, WorkingDirectory = root };
+            start.EnvironmentVariables["ENGINE_HTTP_PORT"] = m_Port.ToString();
+            start.EnvironmentVariables["ENGINE_FASTCGI_PORT"] = ConfiguredDomain.FreePort().ToString();
+            start.EnvironmentVariables["ENGINE_SITE_DIR"] = m_Site;
+            start.EnvironmentVariables["ENGINE_BIN_DIR"] = Path.Combine(root, "001_iVATEngineService", "bin", bin.Parent.Name, "net48");
+            using (Process script = Process.Start(start))
+            {
+                script.WaitForExit();
+                return script.ExitCode;
+            }
+        }
+
+        public void Dispose()
+        {
+            Script("stop");
+            Directory.Delete(m_Site, true);
         }
     }
 }
