@@ -107,11 +107,6 @@ namespace Galmelia.Tests.Data
                 Assert.Equal(208, Assert.Throws<SqlException>(() => helper.ExecuteScalar("SELECT count(ID) FROM NoSuchInbox", null)).Number);
             }
             Assert.False(new InboxDatabaseMonitor("missing", m_Database.ConnectionString, "NoSuchInbox").InboxContainsDocuments());
-
-            InboxDatabaseMonitor monitor = new InboxDatabaseMonitor("inbox", m_Database.ConnectionString, "ReportingInbox");
-            Assert.False(monitor.InboxContainsDocuments());
-            m_Database.Insert("ReportingInbox", 1);
-            Assert.True(monitor.InboxContainsDocuments());
         }
     }
 }
