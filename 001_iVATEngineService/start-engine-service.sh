@@ -4,7 +4,8 @@
 #   start: bash 001_iVATEngineService/start-engine-service.sh        (after dotnet build iVAT.slnx)
 #   stop:  bash 001_iVATEngineService/start-engine-service.sh stop
 # Settings (environment, with defaults): ENGINE_HTTP_PORT=8180, ENGINE_FASTCGI_PORT=9180,
-# ENGINE_SITE_DIR=/tmp/ivat-engine-site, ENGINE_BIN_DIR=<this folder>/bin/Debug/net48.
+# ENGINE_SITE_DIR=/tmp/ivat-engine-site, ENGINE_BIN_DIR=<this folder>/bin/Debug/net48,
+# ENGINE_DB_CONNECTION_STRING (empty: no warehouse database) for Web.config's DbConnectionString.
 set -euo pipefail
 export PATH="$PATH:/usr/sbin:/sbin"
 here="$(cd "$(dirname "$0")" && pwd)"
@@ -38,6 +39,9 @@ stop
 mkdir -p "$site/bin" "$site/App_Data/Inbox" "$site/App_Data/SoapLog" "$run" "$site/logs"
 cp -r "$here/site/." "$site/"
 cp "$bin"/*.dll "$site/bin/"
+if [ -n "${ENGINE_DB_CONNECTION_STRING:-}" ]; then
+    sed -i "s|\"DbConnectionString\" value=\"\"|\"DbConnectionString\" value=\"$ENGINE_DB_CONNECTION_STRING\"|" "$site/Web.config"
+fi
 
 cat > "$run/nginx.conf" <<EOF
 user $(id -un) $(id -gn);

@@ -1,9 +1,6 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Xml;
 using Xunit;
 
@@ -36,23 +33,14 @@ namespace Galmelia.Tests.EngineService
         [Fact]
         public void AnalyseDocumentThroughTheHost()
         {
-            string site = Path.Combine(Path.GetTempPath(), "ivat-engine-test-" + Guid.NewGuid().ToString("N"));
-            string configuration = Path.GetFileName(Path.GetDirectoryName(AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)));
-            int httpPort = FreePort();
-            try
+            using (EngineServiceHost engine = new EngineServiceHost())
             {
-                Assert.Equal(0, RunStartScript(site, httpPort, configuration, ""));
                 XmlDocument webConfig = new XmlDocument();
-                webConfig.Load(Path.Combine(site, "Web.config"));
+                webConfig.Load(Path.Combine(engine.Site, "Web.config"));
                 string key = webConfig.SelectSingleNode("//add[@key='SandBoxKey']/@value").Value;
                 string document = String.Format(TwoLineInvoice, key);
 
-                WebClient client = new WebClient();
-                client.Headers["Content-Type"] = "text/xml; charset=utf-8";
-                client.Headers["SOAPAction"] = "\"http://tempuri.org/AnalyseDocument\"";
-                string reply = client.UploadString("http://127.0.0.1:" + httpPort + "/EngineService.asmx",
-                    "<soap:Envelope xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"><soap:Body><AnalyseDocument xmlns=\"http://tempuri.org/\"><document>" +
-                    System.Security.SecurityElement.Escape(document) + "</document></AnalyseDocument></soap:Body></soap:Envelope>");
+                string reply = engine.Soap("AnalyseDocument", "<document>" + System.Security.SecurityElement.Escape(document) + "</document>");
                 XmlDocument envelope = new XmlDocument();
                 envelope.LoadXml(reply);
                 XmlDocument response = new XmlDocument();
@@ -60,13 +48,8 @@ namespace Galmelia.Tests.EngineService
 
                 Assert.Null(response.SelectSingleNode("//EngineException"));
                 Assert.Equal(new[] { "0", "21" }, response.SelectNodes("/iVATEngineResponse/Item/AnalysisResult/VATRate").Cast<XmlNode>().Select(n => n.InnerText));
-                Assert.Equal(new[] { "line-a.xml", "line-b.xml" }, Directory.GetFiles(Path.Combine(site, "App_Data", "Inbox")).Select(Path.GetFileName).OrderBy(n => n));
-                Assert.Contains("line-a", File.ReadAllText(Directory.GetFiles(Path.Combine(site, "App_Data", "SoapLog")).Single()));
-            }
-            finally
-            {
-                RunStartScript(site, httpPort, configuration, "stop");
-                Directory.Delete(site, true);
+                Assert.Equal(new[] { "line-a.xml", "line-b.xml" }, Directory.GetFiles(Path.Combine(engine.Site, "App_Data", "Inbox")).Select(Path.GetFileName).OrderBy(n => n));
+                Assert.Contains("line-a", File.ReadAllText(Directory.GetFiles(Path.Combine(engine.Site, "App_Data", "SoapLog")).Single()));
             }
         }
 
@@ -97,30 +80,6 @@ namespace Galmelia.Tests.EngineService
             XmlDocument response = new XmlDocument();
             response.LoadXml(new iVATEngineService.EngineService().AnalyseDocument(document));
             Assert.Contains(message, response.SelectSingleNode("/iVATEngineResponse/EngineException/Message").InnerText);
-        }
-
-        private static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
-
-        private static int RunStartScript(string site, int httpPort, string configuration, string argument)
-        {
-            ProcessStartInfo start = new ProcessStartInfo("bash", "\"" + Path.Combine(EngineSettings.RepoRoot, "001_iVATEngineService", "start-engine-service.sh") + "\" " + argument);
-            start.UseShellExecute = false;
-            start.EnvironmentVariables["ENGINE_SITE_DIR"] = site;
-            start.EnvironmentVariables["ENGINE_HTTP_PORT"] = httpPort.ToString();
-            start.EnvironmentVariables["ENGINE_FASTCGI_PORT"] = FreePort().ToString();
-            start.EnvironmentVariables["ENGINE_BIN_DIR"] = Path.Combine(EngineSettings.RepoRoot, "001_iVATEngineService", "bin", configuration, "net48");
-            using (Process process = Process.Start(start))
-            {
-                process.WaitForExit();
-                return process.ExitCode;
-            }
         }
     }
 }

@@ -48,15 +48,6 @@ namespace Galmelia.Tests.HealthCheck
             AppDomain.Unload(Domain);
             File.Delete(m_ConfigFile);
         }
-
-        public static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
     }
 
     /// <summary>
@@ -66,7 +57,7 @@ namespace Galmelia.Tests.HealthCheck
     {
         private readonly Process m_Process;
 
-        public readonly int Port = ConfiguredDomain.FreePort();
+        public readonly int Port = EngineServiceHost.FreePort();
         public readonly string Folder = Path.Combine(Path.GetTempPath(), "smtpsink-" + Guid.NewGuid().ToString("N"));
 
         public SmtpSink()
@@ -93,51 +84,6 @@ namespace Galmelia.Tests.HealthCheck
             m_Process.Kill();
             m_Process.WaitForExit();
             Directory.Delete(Folder, true);
-        }
-    }
-
-    /// <summary>
-    /// The engine web service started by its script (nginx + fastcgi-mono-server4) on free loopback
-    /// ports, in a site folder of its own.
-    /// </summary>
-    public sealed class EngineServiceHost : IDisposable
-    {
-        private readonly string m_Site = Path.Combine(Path.GetTempPath(), "ivat-engine-hc-" + Guid.NewGuid().ToString("N"));
-        private readonly int m_Port = ConfiguredDomain.FreePort();
-
-        public string Url
-        {
-            get { return "http://127.0.0.1:" + m_Port + "/EngineService.asmx"; }
-        }
-
-        public EngineServiceHost()
-        {
-            if (Script("") != 0)
-                throw new InvalidOperationException("the engine service did not start, see " + m_Site + "/logs");
-        }
-
-        private int Script(string argument)
-        {
-            // The tests run from tests/bin/CONFIGURATION/net48, the engine's assemblies are in
-            // 001_iVATEngineService/bin/CONFIGURATION/net48.
-            DirectoryInfo bin = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
-            string root = bin.Parent.Parent.Parent.Parent.FullName;
-            ProcessStartInfo start = new ProcessStartInfo("bash", "001_iVATEngineService/start-engine-service.sh " + argument) { UseShellExecute = false, WorkingDirectory = root };
-            start.EnvironmentVariables["ENGINE_HTTP_PORT"] = m_Port.ToString();
-            start.EnvironmentVariables["ENGINE_FASTCGI_PORT"] = ConfiguredDomain.FreePort().ToString();
-            start.EnvironmentVariables["ENGINE_SITE_DIR"] = m_Site;
-            start.EnvironmentVariables["ENGINE_BIN_DIR"] = Path.Combine(root, "001_iVATEngineService", "bin", bin.Parent.Name, "net48");
-            using (Process script = Process.Start(start))
-            {
-                script.WaitForExit();
-                return script.ExitCode;
-            }
-        }
-
-        public void Dispose()
-        {
-            Script("stop");
-            Directory.Delete(m_Site, true);
         }
     }
 }

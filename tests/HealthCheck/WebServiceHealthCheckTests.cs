@@ -38,7 +38,7 @@ namespace Galmelia.Tests.HealthCheck
             // Takes connections and never answers.
             TcpListener hung = new TcpListener(IPAddress.Loopback, 0);
             hung.Start();
-            using (ConfiguredDomain monitor = new ConfiguredDomain(string.Format(Config, m_Engine.Url, ConfiguredDomain.FreePort(), ((IPEndPoint)hung.LocalEndpoint).Port)))
+            using (ConfiguredDomain monitor = new ConfiguredDomain(string.Format(Config, m_Engine.Url, EngineServiceHost.FreePort(), ((IPEndPoint)hung.LocalEndpoint).Port)))
             {
                 try
                 {
