@@ -3,7 +3,9 @@ using System.Diagnostics;
 using System.IO;
 using System.Threading;
 using System.Xml.Schema;
+using Galmelia.Data;
 using Galmelia.Monitoring.Inbox;
+using Galmelia.Tests.Data;
 using Galmelia.Reporting.InboxMonitoringService;
 using Microsoft.Win32;
 using Xunit;
@@ -14,6 +16,7 @@ namespace Galmelia.Tests.Monitoring
     /// The service's jobs M1-M6 through InboxMonitoringServiceController and MonitoringManager, which
     /// read iVATInboxesListing.xml beside Galmelia.dll; RCCL.exe (the stand-in) is the target.
     /// </summary>
+    [Collection("SqlServer")]
     public class InboxMonitoringTests : IDisposable
     {
         /// <summary>Like the service: Stop runs OnStop, which raises StopServiceRequested.</summary>
@@ -29,7 +32,13 @@ namespace Galmelia.Tests.Monitoring
         private readonly string m_Dir = Path.Combine(Path.GetTempPath(), "inboxmon-" + Guid.NewGuid().ToString("N"));
         private readonly string m_Shipped = File.ReadAllText(Path.Combine(BinDir, "iVATInboxesListing.xml"));
 
-        public InboxMonitoringTests() { Directory.CreateDirectory(m_Dir); }
+        private readonly SqlServerFixture m_Sql;
+
+        public InboxMonitoringTests(SqlServerFixture sql)
+        {
+            m_Sql = sql;
+            Directory.CreateDirectory(m_Dir);
+        }
 
         public void Dispose()
         {
@@ -116,6 +125,32 @@ namespace Galmelia.Tests.Monitoring
             Doc("in", "go.READY");
             Assert.True(Within(() => service.Stops == 1));
             Assert.True(File.Exists(bad));
+        }
+
+        [Fact]
+        public void M3_RowInDatabaseInboxStartsTheTarget()
+        {
+            // The instance watches only the table; the folder RCCL is given holds a document it moves.
+            string instance = Instance("staged");
+            string doc = Doc("staged", "d.xml");
+            WriteListing(instance.Substring(0, instance.IndexOf("<InboxFolder>"))
+                + "<DatabaseInbox><Name>t</Name><ConnectionString>" + m_Sql.ConnectionString
+                + "</ConnectionString><TableName>ReportingInbox</TableName></DatabaseInbox></InboxesListing>");
+            FakeService service = new FakeService();
+            new InboxMonitoringServiceController(service).Start();
+            Thread.Sleep(7000);
+            Assert.True(File.Exists(doc));
+            m_Sql.Insert("ReportingInbox", 1);
+            try
+            {
+                Assert.True(Within(() => !File.Exists(doc)));
+            }
+            finally
+            {
+                service.RaiseStop();
+                using (DataAccessHelper helper = new DataAccessHelper(m_Sql.ConnectionString))
+                    helper.ExecuteNonQuery("DELETE FROM ReportingInbox", null);
+            }
         }
 
         [Fact]
