@@ -136,6 +136,7 @@ namespace Galmelia.Tests.Monitoring
             WriteListing(instance.Substring(0, instance.IndexOf("<InboxFolder>"))
                 + "<DatabaseInbox><Name>t</Name><ConnectionString>" + m_Sql.ConnectionString
                 + "</ConnectionString><TableName>ReportingInbox</TableName></DatabaseInbox></InboxesListing>");
+            EmptyTable();
             FakeService service = new FakeService();
             new InboxMonitoringServiceController(service).Start();
             Thread.Sleep(7000);
@@ -148,9 +149,15 @@ namespace Galmelia.Tests.Monitoring
             finally
             {
                 service.RaiseStop();
-                using (DataAccessHelper helper = new DataAccessHelper(m_Sql.ConnectionString))
-                    helper.ExecuteNonQuery("DELETE FROM ReportingInbox", null);
+                EmptyTable();
             }
+        }
+
+        /// <summary>The stand-in's database is shared with the other tests of the collection.</summary>
+        private void EmptyTable()
+        {
+            using (DataAccessHelper helper = new DataAccessHelper(m_Sql.ConnectionString))
+                helper.ExecuteNonQuery("DELETE FROM ReportingInbox", null);
         }
 
         [Fact]
