@@ -287,7 +287,7 @@ namespace iVATEngineService
             handler.Copy("Country EU Importation", "FDTNS:FDT/FDTNS:INPUT/FDTNS:COUNTRYEUIMPORTATION", "iVATEngineInput/Item/Conditions/CountryEUImportation", true);
             handler.Copy("Country Operation", "FDTNS:FDT/FDTNS:INPUT/FDTNS:COUNTRYOPERATION", "iVATEngineInput/Item/Conditions/CountryOperation", true);
             handler.Copy("Customer effective use", "FDTNS:FDT/FDTNS:INPUT/FDTNS:CUSTOMERHASEFFECTIVEUSE", "iVATEngineInput/Item/Conditions/CustomerHasEffectiveUse", true);
-            handler.Copy("Delivery conditions", "FDTNS:FDT/FDTNS:INPUT/FDTNS:DELIVERYCONDITIONS", "iVATEngineInput/Item/Conditions/CustomerHasEffectiveUse", true);
+            handler.Copy("Delivery conditions", "FDTNS:FDT/FDTNS:INPUT/FDTNS:DELIVERYCONDITIONS", "iVATEngineInput/Item/Conditions/Incoterm", true);
             handler.Copy("Transporter", "FDTNS:FDT/FDTNS:INPUT/FDTNS:TRANSPORTER", "iVATEngineInput/Item/Conditions/Transporter", true);
             
             handler.Copy("Installation", "FDTNS:FDT/FDTNS:INPUT/FDTNS:INSTALLATION", "iVATEngineInput/Item/Conditions/Installation", true);

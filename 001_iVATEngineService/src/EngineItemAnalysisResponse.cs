@@ -109,12 +109,13 @@ namespace iVATEngineService
                     {
                         if (!includeReportingDocument)
                         {
+                            // Works on a copy, so the held document keeps its reporting document
+                            // for later calls.
+                            node = node.CloneNode(true);
                             XmlNode reportingDocument = node.SelectSingleNode("ReportingDocument");
 
                             if (reportingDocument != null)
                             {
-                                // Removes the node from the held document itself, so later calls,
-                                // including with true, no longer return the reporting document.
                                 reportingDocument.ParentNode.RemoveChild(reportingDocument);
                             }
                         }

@@ -42,9 +42,9 @@ namespace iVATEngineService
                     // A null resolver stops the parser from fetching external entities or DTDs
                     // while loading.
                     inputDocument.XmlResolver = null;
-                    // Every ampersand is escaped, including ones already starting an entity, so
-                    // "&amp;" in the input becomes "&amp;amp;" and its text reads "&amp;".
-                    document = document.Replace("&", "&amp;");
+                    // A bare ampersand is escaped; one that already starts an entity or character
+                    // reference is left as it is, so "&amp;" in the input still reads "&".
+                    document = System.Text.RegularExpressions.Regex.Replace(document, "&(?![A-Za-z_][\\w.-]*;|#[0-9]+;|#x[0-9A-Fa-f]+;)", "&amp;");
                     inputDocument.LoadXml(document);
 
                 }
@@ -105,7 +105,7 @@ namespace iVATEngineService
                         }
 
                         returnValue = result.ToString();
-                        // Stores the original input text with the ampersand escaping above, not
+                        // Stores the input text with the bare ampersands escaped above, not
                         // the preprocessed document; only successful analyses are stored, and
                         // storage failures are swallowed inside.
                         StoreDocumentData(System.DateTime.Now, document, returnValue);

@@ -15,6 +15,7 @@ namespace iVATEngineService
     public class EngineWarehouseDatamodule
     {
         private string m_connectionString;
+        private static readonly object m_StoreLock = new object();
 
         public EngineWarehouseDatamodule(string connectionString)
         {
@@ -67,6 +68,7 @@ namespace iVATEngineService
         /// </summary>
         public void StoreProcessedXMLFile(DateTime ProcesDate, string InputXML, string OutputXML)
         {
+            lock (m_StoreLock)
             using (DataAccessHelper dataaccess = new DataAccessHelper(m_connectionString))
             {
                 int maxid = 0;
@@ -89,8 +91,8 @@ namespace iVATEngineService
 
                 //Spara Loggposten i tabellen en EngineTransactionLog
                 sql = "INSERT INTO EngineTransactionLog (ID, DateProcessed, InputXML, OutputXML) ";
-                // The next ID is MAX+1 read in a separate statement, so two concurrent calls can
-                // pick the same ID.
+                // The next ID is MAX+1 read in a separate statement; the lock keeps two concurrent
+                // calls in this process from picking the same ID.
                 sql+= "VALUES (@ID, @PDate, @InXML, @OutXML) ";
                 
                 ArrayList dbDataParameterCollection = new ArrayList();

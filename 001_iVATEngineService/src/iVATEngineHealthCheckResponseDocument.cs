@@ -49,6 +49,8 @@ namespace iVATEngineService
                 ComIvatEngine comIvatEngine;
                 m_EngineFactory.CreateIvatEngine(out comIvatEngine);
                 comIvatEngine.GetEngineVersion(out m_EngineVersion);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(comIvatEngine))
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(comIvatEngine);
             }
             catch(Exception ex)
             {

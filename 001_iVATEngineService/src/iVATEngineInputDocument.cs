@@ -420,10 +420,9 @@ namespace iVATEngineService
                 {
                     char additionalProperty = itemClassificationNode.InnerText[3];
 
-                    // A path beginning with "/" is resolved from the document root, not from the
-                    // item's Properties, so it only finds a root-level element and usually returns
-                    // null; a new element is then created for each code.
-                    XmlNode additionalPropertiesNode = itemClassificationNode.ParentNode.SelectSingleNode("/AdditionalProperties");
+                    // The paths are relative to the item's Properties, so elements the item already
+                    // holds are reused and only missing ones are created.
+                    XmlNode additionalPropertiesNode = itemClassificationNode.ParentNode.SelectSingleNode("AdditionalProperties");
                     if (additionalPropertiesNode == null)
                     {
                         additionalPropertiesNode = aDocument.CreateElement("AdditionalProperties");
@@ -432,14 +431,14 @@ namespace iVATEngineService
                         itemClassificationNode.ParentNode.InsertAfter(additionalPropertiesNode, itemClassificationNode);
                     }
 
-                    XmlNode propertiesPerCountryNode = itemClassificationNode.ParentNode.SelectSingleNode("/PropertiesPerCountry");
+                    XmlNode propertiesPerCountryNode = itemClassificationNode.ParentNode.SelectSingleNode("AdditionalProperties/PropertiesPerCountry");
                     if (propertiesPerCountryNode == null)
                     {
                         propertiesPerCountryNode = aDocument.CreateElement("PropertiesPerCountry");
                         additionalPropertiesNode.AppendChild(propertiesPerCountryNode);
                     }
 
-                    XmlNode vatRateCodeNode = itemClassificationNode.ParentNode.SelectSingleNode("/VATRateCode");
+                    XmlNode vatRateCodeNode = itemClassificationNode.ParentNode.SelectSingleNode("AdditionalProperties/PropertiesPerCountry/VATRateCode");
                     if (vatRateCodeNode == null)
                     {
                         vatRateCodeNode = aDocument.CreateElement("VATRateCode");
@@ -462,7 +461,7 @@ namespace iVATEngineService
                     bool isNumeric = int.TryParse(deductibleVAT, out n);
                     if (isNumeric)
                     {
-                        XmlNode deductibleVATNode = itemClassificationNode.ParentNode.SelectSingleNode("/DeductibleVAT");
+                        XmlNode deductibleVATNode = itemClassificationNode.ParentNode.SelectSingleNode("DeductibleVAT");
                         if (deductibleVATNode == null)
                         {
                             deductibleVATNode = aDocument.CreateElement("DeductibleVAT");

@@ -109,5 +109,46 @@ namespace Galmelia.Tests.EngineService
             Assert.Equal("7", document.SelectSingleNode("//Item[1]/Properties/AdditionalProperties/PropertiesPerCountry/VATRateCode").InnerText);
             Assert.Equal("12", document.SelectSingleNode("//Item[1]/Properties/DeductibleVAT").InnerText);
         }
+
+        // An item that already holds the elements keeps one of each, filled from its code.
+        [Fact]
+        public void PrepareFillsTheItemsOwnVATRateCodeAndDeductibleVAT()
+        {
+            XmlDocument document = Input("<Item><Properties><ItemClassificationCode>150712</ItemClassificationCode><DeductibleVAT>0</DeductibleVAT>" +
+                "<AdditionalProperties><PropertiesPerCountry><VATRateCode>3</VATRateCode></PropertiesPerCountry></AdditionalProperties></Properties></Item>");
+            new DocumentsFactory(document).CreateInputDocument().Prepare();
+            Assert.Equal("7", document.SelectSingleNode("//VATRateCode").InnerText);
+            Assert.Equal(1, document.SelectNodes("//VATRateCode").Count);
+            Assert.Equal("12", document.SelectSingleNode("//DeductibleVAT").InnerText);
+            Assert.Equal(1, document.SelectNodes("//DeductibleVAT").Count);
+        }
+
+        [Fact]
+        public void ResultWithoutTheReportingDocumentKeepsItForLaterReads()
+        {
+            EngineItemAnalysisResponse response = new EngineItemAnalysisResponse(
+                "<iVATEngineItemResponse><AnalysisResult><VATRate>21</VATRate><ReportingDocument><VATRate>21</VATRate></ReportingDocument></AnalysisResult></iVATEngineItemResponse>");
+            Assert.DoesNotContain("ReportingDocument", response.GetEngineResultAsXml(false));
+            Assert.Contains("ReportingDocument", response.GetEngineResultAsXml());
+            Assert.Contains("VATRate", response.GetReportingDocument());
+        }
+
+        // The transport format: delivery conditions give the Incoterm (left out without them) and
+        // leave the customer's effective use as it was sent.
+        [Theory]
+        [InlineData("<DELIVERYCONDITIONS>DAP</DELIVERYCONDITIONS>", "DAP")]
+        [InlineData("", null)]
+        public void TransportFormatDeliveryConditionsGiveTheIncoterm(string deliveryConditions, string incoterm)
+        {
+            string fields = "INVOICEDATE DOCUMENTTYPE DATETRANSACTION CUSTOMERID CUSTOMERNAME CUSTOMERCOUNTRY CUSTOMERSPECIALTYPE VATNUMBERCUSTOMER CUSTOMERVATNUMBERTYPE " +
+                "CUSTOMERCOUNTRYCHOSENVATNUMBER SUPPLIERID SUPPLIERNAME SUPPLIERCOUNTRY SUPPLIERSPECIALTYPE SUPPLIERVATNUMBER SUPPLIERCOUNTRYCHOSENVATNUMBER SUPPLIERNUMBERTYPE";
+            XmlDocument request = new XmlDocument();
+            request.LoadXml("<FDT xmlns=\"http://sap.com/fdt/transport\"><INPUT>" + String.Concat(fields.Split(' ').Select(f => "<" + f + ">1</" + f + ">")) +
+                "<CUSTOMERHASEFFECTIVEUSE>1</CUSTOMERHASEFFECTIVEUSE>" + deliveryConditions + "</INPUT></FDT>");
+            ConversionType type;
+            XmlDocument converted = new DocumentConvertor().ConvertInputDoc(request, out type);
+            Assert.Equal("1", converted.SelectSingleNode("//Conditions/CustomerHasEffectiveUse").InnerText);
+            Assert.Equal(incoterm, converted.SelectSingleNode("//Conditions/Incoterm")?.InnerText);
+        }
     }
 }

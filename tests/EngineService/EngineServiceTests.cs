@@ -11,7 +11,7 @@ namespace Galmelia.Tests.EngineService
     {
         private const string TwoLineInvoice =
             "<iVATEngineInput><Supplier><Name>Acme</Name><Country>NL</Country></Supplier>" +
-            "<Customer><Name>Kunde</Name><Country>DE</Country><VATNumberCustomer><VATNumber>DE1</VATNumber></VATNumberCustomer></Customer>" +
+            "<Customer><Name>Kunde &amp; Sohn</Name><Country>DE</Country><VATNumberCustomer><VATNumber>DE1</VATNumber></VATNumberCustomer></Customer>" +
             "<InvoiceProperties><DocumentType>2</DocumentType><InvoiceNumber>INV-7</InvoiceNumber><InvoiceDate>2026-12-01</InvoiceDate></InvoiceProperties>" +
             "<Item><Properties><ItemClassificationCode>101</ItemClassificationCode><Amounts><TotalAmountExclVAT>200</TotalAmountExclVAT></Amounts></Properties>" +
             "<Conditions><ShipTo><CountryArrival>DE</CountryArrival></ShipTo></Conditions><OwnItemReference>line-a</OwnItemReference></Item>" +
@@ -49,7 +49,11 @@ namespace Galmelia.Tests.EngineService
                 Assert.Null(response.SelectSingleNode("//EngineException"));
                 Assert.Equal(new[] { "0", "21" }, response.SelectNodes("/iVATEngineResponse/Item/AnalysisResult/VATRate").Cast<XmlNode>().Select(n => n.InnerText));
                 Assert.Equal(new[] { "line-a.xml", "line-b.xml" }, Directory.GetFiles(Path.Combine(engine.Site, "App_Data", "Inbox")).Select(Path.GetFileName).OrderBy(n => n));
-                Assert.Contains("line-a", File.ReadAllText(Directory.GetFiles(Path.Combine(engine.Site, "App_Data", "SoapLog")).Single()));
+                Assert.Contains("the customer Kunde & Sohn accounts", response.SelectSingleNode("//Mentioning/Text").InnerText);
+                // The request and the response in one file, each entry ending in a blank line.
+                string log = File.ReadAllText(Directory.GetFiles(Path.Combine(engine.Site, "App_Data", "SoapLog")).Single());
+                Assert.Contains("line-a", log);
+                Assert.Contains("</soap:Envelope>" + Environment.NewLine + Environment.NewLine + "****", log);
             }
         }
 

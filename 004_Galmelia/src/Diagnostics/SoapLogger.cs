@@ -75,9 +75,9 @@ namespace Galmelia.Diagnostics
                 return;
             }
             this.m_CanSaveFile = true;
-            // The name carries a timestamp down to ten-millionths of a second, which keeps
-            // instances on separate files.
-            this.m_FileName = string.Format("{0}{1}.{2}", m_FilePrefix, DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss.fffffff"), m_FileExtension);
+            // The name carries a timestamp and a unique suffix, which keeps instances started
+            // within the clock's resolution on separate files.
+            this.m_FileName = string.Format("{0}{1} {3:N}.{2}", m_FilePrefix, DateTime.Now.ToString("yyyy-MM-dd HH-mm-ss.fffffff"), m_FileExtension, Guid.NewGuid());
             this.m_FileName = Path.Combine(this.m_LogFileDirectory, this.m_FileName);
 			
             int count;
@@ -123,9 +123,8 @@ namespace Galmelia.Diagnostics
                 {
                     if (fs.Length > 0)
                     {
-                        // The append starts one byte before the end and so overwrites the file's
-                        // last character.
-                        fs.Position = fs.Length - 1;
+                        // The entry is appended after the file's last character.
+                        fs.Position = fs.Length;
                     }
 
                     StreamReader reader = new StreamReader(soapMessageStream);
