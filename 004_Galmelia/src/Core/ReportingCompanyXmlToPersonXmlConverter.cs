@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Xml;
 
 namespace Galmelia.Core
@@ -169,10 +170,10 @@ namespace Galmelia.Core
         {
             XmlNodeList nodes = xmlDoc.SelectNodes(xPathQuery);
 
-            foreach (XmlNode node in nodes)
+            foreach (XmlNode node in nodes.Cast<XmlNode>().ToList())
             {
-                // SelectNodes returns a snapshot here, so removing nodes while looping over it is
-                // fine.
+                // SelectNodes is read lazily, so the nodes are copied to a list first; removing
+                // nodes while looping over the live list would stop the loop early.
                 node.ParentNode.RemoveChild(node);
             }
         }
