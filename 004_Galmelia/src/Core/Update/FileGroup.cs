@@ -177,7 +177,7 @@ namespace Galmelia.Core.Update
                 string registryKeyName = GetRegistryKeyName();
                 string basisLocation = @"SOFTWARE\VAT Applications\Update\InstalledPrograms\";
                 
-                using (RegistryKey hkcu = Registry.LocalMachine.OpenSubKey(basisLocation, true))
+                using (RegistryKey hkcu = Registry.LocalMachine.CreateSubKey(basisLocation))
                 {
                     using(RegistryKey key = hkcu.CreateSubKey(registryKeyName))
                     {
@@ -348,7 +348,7 @@ namespace Galmelia.Core.Update
                     break;
 
                 case FileGroupType.ivatExpertServer:
-                    fIndexFile = new iVATIndexFile(ivatDownloadFileType.esvExpertServer);
+                    fIndexFile = new iVATIndexFile(ivatDownloadFileType.esvExpertServerIndexFile);
                     fFiles = new iVATFile[3];
                     fFiles[0] = new iVATFile(ivatDownloadFileType.esvExpertServer);
                     fFiles[1] = new iVATFile(ivatDownloadFileType.esvExpertServerTStr);
