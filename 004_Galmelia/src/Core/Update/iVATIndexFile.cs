@@ -50,8 +50,7 @@ namespace Galmelia.Core.Update
                             // returns -1 and Substring throws for the whole call.
                             string lFileGroup = lCurrentLine.Substring(0, lCurrentLine.IndexOf("\t"));
                             lCurrentLine = lCurrentLine.Remove(0, lCurrentLine.IndexOf("\t") + 1); // Remove Filegroup  property
-                            // The version column is skipped, so items built here carry no version
-                            // of their own.
+                            string lFileVersion = lCurrentLine.Substring(0, lCurrentLine.IndexOf("\t"));
                             lCurrentLine = lCurrentLine.Remove(0, lCurrentLine.IndexOf("\t") + 1); // Remove FileVersion property
                             fileCompressionType lFileCompressionType = fileCompressionType.ctNone;
                             string lCompressionType = lCurrentLine.Substring(0, lCurrentLine.IndexOf("\t"));
@@ -65,7 +64,7 @@ namespace Galmelia.Core.Update
                             // Everything after the fourth tab is taken as the file name, including
                             // any further tabs.
                             string lUpdateFileName = lCurrentLine;
-                            indexFileItems.Add(new iVATIndexFileItem(lFileGroup, lUpdateFileName, lFileCompressionType));
+                            indexFileItems.Add(new iVATIndexFileItem(lUpdateFileName, lFileVersion, lFileCompressionType));
                         }
                     }
                 }
