@@ -163,9 +163,9 @@ namespace Galmelia.Reporting
 					}
 					else if (lineboxconf.FieldID.ToUpper() == "RETURNLINES_TAXABLEBASIS")
 					{
-						// Amounts use two decimals with the current culture's decimal separator,
-						// for example 12.5 becomes "12.50".
-						WriteNode(outputXml, lineNode, StripLineXPath(lineboxconf.XPath, beginOfLineRootNode), line.TaxableBasis.ToString("0.00"));
+						// Amounts use two decimals with a dot as decimal separator, whatever the
+						// culture, for example 12.5 becomes "12.50".
+						WriteNode(outputXml, lineNode, StripLineXPath(lineboxconf.XPath, beginOfLineRootNode), line.TaxableBasis.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
 					}
 					else if (lineboxconf.FieldID.ToUpper() == "RETURNLINES_TAXABLEBASISCURRENCY")
 					{
@@ -173,7 +173,7 @@ namespace Galmelia.Reporting
 					}
 					else if (lineboxconf.FieldID.ToUpper() == "RETURNLINES_VAT")
 					{
-						WriteNode(outputXml, lineNode, StripLineXPath(lineboxconf.XPath, beginOfLineRootNode), line.VAT.ToString("0.00"));
+						WriteNode(outputXml, lineNode, StripLineXPath(lineboxconf.XPath, beginOfLineRootNode), line.VAT.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
 					}
 					else if (lineboxconf.FieldID.ToUpper() == "RETURNLINES_VATCURRENCY")
 					{
@@ -181,7 +181,7 @@ namespace Galmelia.Reporting
 					}
 					else if (lineboxconf.FieldID.ToUpper() == "RETURNLINES_VATDEDUCTIBLE")
 					{
-						WriteNode(outputXml, lineNode, StripLineXPath(lineboxconf.XPath, beginOfLineRootNode), line.VATDeductible.ToString("0.00"));
+						WriteNode(outputXml, lineNode, StripLineXPath(lineboxconf.XPath, beginOfLineRootNode), line.VATDeductible.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture));
 					}
 					else if (lineboxconf.FieldID.ToUpper() == "RETURNLINES_VATDEDUCTIBLECURRENCY")
 					{
