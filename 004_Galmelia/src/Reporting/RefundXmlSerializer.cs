@@ -68,8 +68,8 @@ namespace Galmelia.Reporting
             if (reporterNode != null)
             {
                 m_Reporter = new Reporter(-1);
-                // A Reporter element must carry a Country attribute; when there is no Reporter
-                // element the refund country stays empty.
+                // A Reporter element must carry a Country attribute. The refund country is read
+                // from the Report element below.
                 country = reporterNode.Attributes["Country"].Value;
                 m_Reporter.Country = new Country(country);
             }
@@ -81,7 +81,7 @@ namespace Galmelia.Reporting
                 refundLine.Add(refundLineRead);
             }
             // Create the refund with the values type.
-            Refund refund = new Refund(new Country(country), new Period(DateTime.Now, DateTime.Now), refundLine);
+            Refund refund = new Refund(new Country(xml.DocumentElement.GetAttribute("Country")), new Period(DateTime.Now, DateTime.Now), refundLine);
             //read UserBoxes
             XmlNodeList userBoxNodes = xml.SelectNodes("Report/UserBoxes/UserBox");
             foreach (XmlNode node in userBoxNodes)
@@ -139,14 +139,14 @@ namespace Galmelia.Reporting
             {
                 writer.WriteAttributeString("SupplierInvoiceNumber", line.SupplierInvoiceNumber);
                 writer.WriteAttributeString("InvoiceNumber", line.InvoiceNumber);
-                // Dates use the sortable "s" pattern, while numbers use the current culture, so
-                // the text read back depends on the culture of the machine.
+                // Dates use the sortable "s" pattern and numbers the invariant culture, so the
+                // text read back does not depend on the culture of the machine.
                 writer.WriteAttributeString("InvoiceDate", line.InvoiceDate.ToString("s"));
-                writer.WriteAttributeString("TaxableBasis", line.TaxableBasis.ToString());
-                writer.WriteAttributeString("VAT", line.VAT.ToString());
-                writer.WriteAttributeString("VATDeductible", line.VATDeductible.ToString());
+                writer.WriteAttributeString("TaxableBasis", line.TaxableBasis.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                writer.WriteAttributeString("VAT", line.VAT.ToString(System.Globalization.CultureInfo.InvariantCulture));
+                writer.WriteAttributeString("VATDeductible", line.VATDeductible.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("Currency", line.Currency.GetCurrencyText());
-                writer.WriteAttributeString("PercentageOfDeduction", line.PercentageDeduction.ToString());
+                writer.WriteAttributeString("PercentageOfDeduction", line.PercentageDeduction.ToString(System.Globalization.CultureInfo.InvariantCulture));
                 writer.WriteAttributeString("NatureOfGoodsServices", line.NatureGoodsService);
                 writer.WriteAttributeString("VATCode", line.VATCode);
                 writer.WriteAttributeString("Description",line.Description);
@@ -174,11 +174,11 @@ namespace Galmelia.Reporting
             // Every line attribute written by FormatRefundLine must be present, or the Value
             // lookup fails with null.
             refundLine.InvoiceDate = Convert.ToDateTime(refundLineNode.Attributes["InvoiceDate"].Value);
-            refundLine.TaxableBasis = Convert.ToDouble(refundLineNode.Attributes["TaxableBasis"].Value);
-            refundLine.VAT = Convert.ToDouble(refundLineNode.Attributes["VAT"].Value);
-            refundLine.VATDeductible = Convert.ToDouble(refundLineNode.Attributes["VATDeductible"].Value);
+            refundLine.TaxableBasis = Convert.ToDouble(refundLineNode.Attributes["TaxableBasis"].Value, System.Globalization.CultureInfo.InvariantCulture);
+            refundLine.VAT = Convert.ToDouble(refundLineNode.Attributes["VAT"].Value, System.Globalization.CultureInfo.InvariantCulture);
+            refundLine.VATDeductible = Convert.ToDouble(refundLineNode.Attributes["VATDeductible"].Value, System.Globalization.CultureInfo.InvariantCulture);
             refundLine.Currency = new Currency(refundLineNode.Attributes["Currency"].Value);
-            refundLine.PercentageDeduction = Convert.ToDouble(refundLineNode.Attributes["PercentageOfDeduction"].Value);
+            refundLine.PercentageDeduction = Convert.ToDouble(refundLineNode.Attributes["PercentageOfDeduction"].Value, System.Globalization.CultureInfo.InvariantCulture);
             refundLine.NatureGoodsService = refundLineNode.Attributes["NatureOfGoodsServices"].Value;
             refundLine.VATCode = refundLineNode.Attributes["VATCode"].Value;
             refundLine.Description = refundLineNode.Attributes["Description"].Value;
