@@ -32,9 +32,8 @@ namespace Galmelia.Core
             // The date is written only when it differs from the OLE-zero marker.
             if (checkResult.ViesCheckDateTime != DateTime.FromOADate(0))
             {
-                // Without an explicit culture the current culture is used. The reader parses with
-                // the invariant culture.
-                w.WriteElementString("ViesCheckDateTime", checkResult.ViesCheckDateTime.ToString("yyyy-MM-dd HH:mm:ss"));
+                // Written in the invariant culture, which the reader also parses with.
+                w.WriteElementString("ViesCheckDateTime", checkResult.ViesCheckDateTime.ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture));
             }
 
             // Owner data is written only for approved results, and the error message only for
