@@ -32,8 +32,9 @@ namespace Galmelia.Core {
 		}
 		private void VatNumberCheckThread(Object stateInfo) {
 			VATNumberCheckResult res = CheckVATNumberOnline();
-			if (OnCheckResult != null) {
-				OnCheckResult(res); // Notification about event
+			VATNumberCheckResultEventHandler handler = OnCheckResult;
+			if (handler != null) {
+				handler(res); // Notification about event
 			}
 		}
 		#endregion
