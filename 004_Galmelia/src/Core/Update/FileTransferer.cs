@@ -190,6 +190,7 @@ namespace Galmelia.Core.Update
             aWebrequest.Timeout = 10000;
             sourceFile = aWebrequest.GetResponse().GetResponseStream();
             string totalFileSize = aWebrequest.GetResponse().Headers.Get("Content-Length");
+            fTotalFileSize = 0;
             if (totalFileSize != null && totalFileSize.Length > 0)
             {
                 int progressvalue = Convert.ToInt32(totalFileSize);
