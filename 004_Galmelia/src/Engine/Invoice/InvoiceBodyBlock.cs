@@ -289,7 +289,8 @@ namespace Galmelia.Engine.Invoice
                     vatRateTotalLine = new InvoiceLineDataItem(InvoiceLineDataItemType.VATRateTotalsAmountVAT, FormatDoubleValue(GetStringValueFromXmlNode(allVATRateTotals.Item(currentVATRateLineNrCounter - 1), "./AmountVAT"), 2));
                     invoiceLineVATRateTotal.Add(vatRateTotalLine);
 
-                    vatRateTotalLine = new InvoiceLineDataItem(InvoiceLineDataItemType.VATRateTotalsTotalAmount, FormatDoubleValue(GetStringValueFromXmlNode(allVATRateTotals.Item(currentVATRateLineNrCounter - 1), "./AmountVAT"), 2));
+                    double vatRateTotalAmountInclVAT = ReadDoubleValueFromXmlNode(allVATRateTotals.Item(currentVATRateLineNrCounter - 1), "./AmountExclVAT") + ReadDoubleValueFromXmlNode(allVATRateTotals.Item(currentVATRateLineNrCounter - 1), "./AmountVAT");
+                    vatRateTotalLine = new InvoiceLineDataItem(InvoiceLineDataItemType.VATRateTotalsTotalAmount, FormatDoubleValue(vatRateTotalAmountInclVAT, 2));
                     invoiceLineVATRateTotal.Add(vatRateTotalLine);
                 }
 
