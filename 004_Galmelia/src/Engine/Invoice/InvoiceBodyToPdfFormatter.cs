@@ -275,7 +275,7 @@ namespace Galmelia.Engine.Invoice
 
                     // The copy is drawn onto the scratch writer only so its row heights get laid
                     // out. Nothing drawn here ends up in the invoice.
-                    tempTable.WriteSelectedRows(m_LinesDrawn, -1, m_InvoiceGenerationSettings.DocumentLeftMargin, m_LineVerticalPosition, writer.DirectContent);
+                    tempTable.WriteSelectedRows(0, -1, m_InvoiceGenerationSettings.DocumentLeftMargin, m_LineVerticalPosition, writer.DirectContent);
 
                     // If the pending rows would reach the footer, they go to the top of a new
                     // page. The check runs once per call, so a block taller than a whole page is
@@ -1008,7 +1008,7 @@ namespace Galmelia.Engine.Invoice
                 {
                     Colspan = colspan,
                     HorizontalAlignment = Element.ALIGN_CENTER,
-                    VerticalAlignment = Element.ALIGN_CENTER,
+                    VerticalAlignment = Element.ALIGN_MIDDLE,
                     Padding = 5
                 };
         }
