@@ -8,11 +8,10 @@ namespace Galmelia.Engine.Items.Filter
         {
             // Only the filter text is passed through ConvertToSQLHarmlessString. The field name
             // and the matcher are put in as given.
-            string sqlFilter = string.Format("({0} Like '{1}"
-                              + ConvertEx.ConvertToSQLHarmlessString(filter)
-                                 + "%')",
+            string sqlFilter = string.Format("({0} Like '{1}{2}%')",
                                   field,
-                                  sqlMatcher);
+                                  sqlMatcher,
+                                  ConvertEx.ConvertToSQLHarmlessString(filter));
             return sqlFilter;
         }
 
