@@ -132,7 +132,7 @@ namespace Galmelia.Engine.Items
                         itemValue.StandardValueIsGood = false;
                     }
 
-                    itemValue.StandardValueVATCode = "S"; //standard rate
+                    itemValue.StandardValueVATCode = Data.DataReaderUtils.GetStringFromDataReader(dr, "STD_VATRate");
 
                     if (Data.DataReaderUtils.GetIntegerFromDataReader(dr, "STD_VATWarehouse") == 1)
                     {
