@@ -191,6 +191,7 @@ namespace Galmelia.Engine.Items
         private void CompleteWizard(String ItemId)
         {
             m_State.WizardXPath = m_State.WizardXPath + "/Done";
+            m_WizardCompleted = true;
 
             FindItem(ItemId);
             m_ItemsWizardHtmlView.ShowResult(m_ItemDescription);
