@@ -78,18 +78,16 @@ namespace Galmelia.Engine.Persons
 
         public override bool Equals(Object obj)
         {
-            // Any object that is not a DeductionType causes an InvalidCastException, and null
-            // causes a NullReferenceException.
-            DeductionType Other = (DeductionType)obj;
-            if (this.Value == Other.Value) return true;
+            // Null or an object that is not a DeductionType is not equal.
+            DeductionType Other = obj as DeductionType;
+            if (Other != null && this.Value == Other.Value) return true;
             else return false;
         }
 
         public override int GetHashCode()
         {
-            // Two instances with the same Value compare equal but can still give different hash
-            // codes.
-            return base.GetHashCode();
+            // Hashes the same Value that Equals compares.
+            return this.Value.GetHashCode();
         }
 
         #endregion
