@@ -68,7 +68,8 @@ namespace Galmelia.Engine.Persons
 //-------------------------------------------------------------------------------
 		{
 			// Check if the value of this object equals the value of the other one
-			if ( Value == ((MixedDeductionType)obj).Value ) 
+			MixedDeductionType Other = obj as MixedDeductionType;
+			if ( Other != null && Value == Other.Value ) 
 			{
 				return true;
 			}
@@ -80,9 +81,8 @@ namespace Galmelia.Engine.Persons
 
 		public override int GetHashCode()
 		{
-			// This keeps object identity hashing, so two instances that are Equals get different
-			// hash codes and do not match as keys in hash-based collections.
-			return base.GetHashCode();
+			// Hashes the same Value that Equals compares.
+			return Value.GetHashCode();
 		}
 	}
 }
