@@ -46,7 +46,7 @@ namespace Galmelia.Engine.Persons
             string TempString = this.FrequencyToText();
             // Unlike SpecialInfoPerCountry, an empty translation is returned as is, with no
             // fallback to the key.
-            if (Language != LanguageValue.laEnglish)
+            if (Language != LanguageValue.taDutch)
                 return File.GetStringFromDutchKeyText(TempString, Language);
             else
                 return TempString;
@@ -77,19 +77,20 @@ namespace Galmelia.Engine.Persons
         #endregion
 		
 		/// <summary>
-		/// The cast throws for null or for an object of another type.
+		/// Null or an object of another type is not equal.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			if (this.Value == ((VATReturnFrequency)obj).Value) return true;
+			VATReturnFrequency Other = obj as VATReturnFrequency;
+			if (Other != null && this.Value == Other.Value) return true;
 			else
 				return false;
 		}
 		
 		public override int GetHashCode()
 		{			
-			// The reference hash does not follow Equals.
-			return base.GetHashCode();
+			// Hashes the same Value that Equals compares.
+			return this.Value.GetHashCode();
 		}		
 		
 	}	
