@@ -64,13 +64,13 @@ namespace Galmelia.Engine.Persons
 		}
 		
         /// <summary>
-        /// English returns the Dutch key text unchanged; other languages are looked up by that
+        /// Dutch returns the Dutch key text unchanged; other languages are looked up by that
         /// Dutch text.
         /// </summary>
         public string GetSpecialInfoAsText(LanguageValue Language, TranslationFile File)
         {
             string TempString = this.GetSpecialInfoAsText();
-            if (Language != LanguageValue.laEnglish)
+            if (Language != LanguageValue.taDutch)
                 return File.GetStringFromDutchKeyText(TempString, Language);
             else
                 return TempString;
@@ -90,20 +90,20 @@ namespace Galmelia.Engine.Persons
 		#endregion
 		
 		/// <summary>
-		/// Equal when the wrapped values match; obj must be a SpecialInfo or the cast throws.
+		/// Equal when the wrapped values match; null or an object of another type is not equal.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			if (this.Value == ((SpecialInfo)obj).Value) return true;
+			SpecialInfo Other = obj as SpecialInfo;
+			if (Other != null && this.Value == Other.Value) return true;
 			else
 				return false;
 		}
 		
 		public override int GetHashCode()
 		{			
-			// Uses the reference hash, so two equal instances can hash differently and fail as
-			// dictionary keys.
-			return base.GetHashCode();
+			// Hashes the same Value that Equals compares.
+			return this.Value.GetHashCode();
 		}
 		
 	}	
