@@ -61,8 +61,8 @@ namespace Galmelia.Engine.Persons
         public string GetSpecialInfoPerCountryAsText(LanguageValue Language, TranslationFile File)
         {
             string TempString = this.GetSpecialInfoPerCountryAsText();
-            // English skips the lookup and returns the key text itself.
-            if (Language != LanguageValue.laEnglish)
+            // Dutch skips the lookup and returns the key text itself.
+            if (Language != LanguageValue.taDutch)
             {
                 string TranslatedString = File.GetStringFromDutchKeyText(TempString, Language);
                 // An empty translation falls back to the untranslated key text rather than showing
@@ -90,19 +90,20 @@ namespace Galmelia.Engine.Persons
 		#endregion
 		
 		/// <summary>
-		/// Compares wrapped values only; a null obj or one of another type makes the cast fail.
+		/// Compares wrapped values only; a null obj or one of another type is not equal.
 		/// </summary>
 		public override bool Equals(object obj)
 		{
-			if (this.Value == ((SpecialInfoPerCountry)obj).Value) return true;
+			SpecialInfoPerCountry Other = obj as SpecialInfoPerCountry;
+			if (Other != null && this.Value == Other.Value) return true;
 			else
 				return false;
 		}
 		
 		public override int GetHashCode()
 		{			
-			// The hash is per instance, so it does not follow Equals.
-			return base.GetHashCode();
+			// Hashes the same Value that Equals compares.
+			return this.Value.GetHashCode();
 		}
 		
 	}	
