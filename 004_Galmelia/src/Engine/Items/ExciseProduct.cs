@@ -57,9 +57,8 @@ namespace Galmelia.Engine.Items
 		}
 		public override int GetHashCode()
 		{
-			// The hash comes from the object's identity, so two equal instances can hash
-			// differently. Hashed collections cannot rely on Equals here.
-			return base.GetHashCode();
+			// Hashes the same Value that Equals compares.
+			return this.Value.GetHashCode();
 		}
 	}
 }
