@@ -278,6 +278,7 @@ namespace Galmelia.Engine.Persons
                             }
                             catch (System.Exception)
                             {
+                                return false;
                             }
                             finally
                             {
@@ -413,8 +414,7 @@ namespace Galmelia.Engine.Persons
                         {
                             myConnection.Close();
                         }
-                        // Reached even when the TBPERSONS read failed inside the swallowed catch.
-                        // A true result therefore only means a row was found.
+                        // A failed TBPERSONS read has already returned false above.
                         return true;
                     }
                 }
@@ -531,12 +531,12 @@ namespace Galmelia.Engine.Persons
                                             //For this purpose there is an workaround in Galmelia.
                                             string myCountry = DataReaderUtils.GetStringFromDataReader(Reader, "Country");
                                             // When the country column is empty, the country is
-                                            // taken from the second and third characters of the
-                                            // VAT number. This applies only when the number is
+                                            // taken from the first two characters (the prefix) of
+                                            // the VAT number. This applies only when the number is
                                             // longer than 2 characters.
                                             if (String.IsNullOrEmpty(myCountry) && !String.IsNullOrEmpty(vatNumber) && vatNumber.Length > 2)
                                             {
-                                                myCountry = vatNumber.Substring(1, 2);
+                                                myCountry = vatNumber.Substring(0, 2);
                                             }
                                             vatNumberCountry = new Country(myCountry);
                                         }
@@ -1519,6 +1519,8 @@ namespace Galmelia.Engine.Persons
                         SQLStr = "SELECT PRS_Name, PRS_ID From TBPERSONS";
                         if (ProjectID != -1)
                             SQLStr = SQLStr + " WHERE ((PRS_ProjectID=" + ProjectID.ToString() + ")";
+                        else
+                            SQLStr = SQLStr + " WHERE ((1=1)";
                         if (includeTutorial)
                             SQLStr = SQLStr + " OR (PRS_ProjectID=1)";
                         // This closes the outer parenthesis that the ProjectID clause opens, so
@@ -1538,6 +1540,8 @@ namespace Galmelia.Engine.Persons
                         SQLStr = "SELECT PRS_Name, PRS_ID From TBPERSONS";
                         if (ProjectID != -1)
                             SQLStr = SQLStr + " WHERE ((PRS_ProjectID=" + ProjectID.ToString() + ")";
+                        else
+                            SQLStr = SQLStr + " WHERE ((1=1)";
                         if (includeTutorial)
                             SQLStr = SQLStr + " OR (PRS_ProjectID=1)";
                         SQLStr = SQLStr + ")";
@@ -1715,6 +1719,10 @@ namespace Galmelia.Engine.Persons
                         {
                             SQLStr = SQLStr + " WHERE ((PRS_ProjectID=" + ProjectID.ToString() + ")";
                         }
+                        else
+                        {
+                            SQLStr = SQLStr + " WHERE ((1=1)";
+                        }
                         if (includeTutorial)
                             SQLStr = SQLStr + " OR (PRS_ProjectID = 1)";
                         SQLStr = SQLStr + ")";
@@ -1730,6 +1738,10 @@ namespace Galmelia.Engine.Persons
                         if (ProjectID != -1)
                         {
                             SQLStr = SQLStr + " WHERE ((PRS_ProjectID=" + ProjectID.ToString() + ")";
+                        }
+                        else
+                        {
+                            SQLStr = SQLStr + " WHERE ((1=1)";
                         }
                         if (includeTutorial)
                             SQLStr = SQLStr + " OR (PRS_ProjectID = 1)";
