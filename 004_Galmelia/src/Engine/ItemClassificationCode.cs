@@ -11,7 +11,7 @@ namespace Galmelia.Engine
         /// </summary>
         public static int ConvertFromEngineParameter(string engineParameterText)
         {
-            engineParameterText = engineParameterText.ToUpper();
+            engineParameterText = engineParameterText.ToUpperInvariant();
 
             if (engineParameterText == "AAAA0")
                 return 100;
