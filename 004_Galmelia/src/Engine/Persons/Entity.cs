@@ -183,9 +183,7 @@ namespace Galmelia.Engine.Persons
 			//Check if a null value is passed.
 			if ( xmlString == null )
 			{
-				// The message is passed where ArgumentNullException expects the parameter name, so
-				// "xmlString" ends up as the message.
-				throw new ArgumentNullException( "xml value cannot be a null string", "xmlString" );
+				throw new ArgumentNullException( "xmlString", "xml value cannot be a null string" );
 			}
 
 			//As preprocessing, make sure the root node has the correct name.
