@@ -1257,6 +1257,10 @@ namespace Galmelia.Engine.Items
             {
                 return false;
             }
+            if (VATATID != anItem.VATATID)
+            {
+                return false;
+            }
             if (CPCCode != anItem.CPCCode)
             {
                 return false;
