@@ -34,10 +34,11 @@ namespace Galmelia.Engine.Persons
                 return null;
         }
         
-		//Retuns the index of a specfied SpecialInfoPerCountry
+		//Retuns the one-based index of a specfied SpecialInfoPerCountry, as Item expects, or -1
 		public int IndexOf(SpecialInfoPerCountry aSpecialInfoPerCountry)
 		{
-			return List.IndexOf(aSpecialInfoPerCountry);
+			int index = List.IndexOf(aSpecialInfoPerCountry);
+			return index == -1 ? -1 : index + 1;
 		}
 	}	
 }
