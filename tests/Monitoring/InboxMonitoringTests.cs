@@ -163,11 +163,17 @@ namespace Galmelia.Tests.Monitoring
         [Fact]
         public void M4_TargetExitingNonZeroStopsMonitoringAndTheService()
         {
-            WriteListing(Instance("in"));
+            // The other instance's target would succeed; it is stopped with the service.
+            WriteListing(Instance("in"), Instance("other"));
             string bad = Doc("in", "bad.xml", "not xml");
+            MonitoringManager manager = new MonitoringManager();
+            manager.Initialize();
+            int stopped = 0;
+            foreach (var instance in manager.MonitoringInstances)
+                instance.MonitoringStopped += (s, e) => Interlocked.Increment(ref stopped);
             FakeService service = new FakeService();
-            new InboxMonitoringServiceController(service).Start();
-            Assert.True(Within(() => service.Stops == 1));
+            new InboxMonitoringServiceController(service, manager, null).Start();
+            Assert.True(Within(() => service.Stops == 1 && stopped == 2));
             Assert.True(File.Exists(bad));
         }
 
@@ -207,6 +213,8 @@ namespace Galmelia.Tests.Monitoring
             const string key = @"Software\iVATTests\Monitoring";
             using (RegistryKey k = Registry.CurrentUser.CreateSubKey(key))
                 k.SetValue("Inbox", m_Dir);
+            using (RegistryKey k = Registry.LocalMachine.CreateSubKey(key))
+                k.SetValue("Target", "/opt/rccl-lm");
             try
             {
                 MonitoringInstanceSettings settings = new MonitoringInstanceSettings(
@@ -216,6 +224,8 @@ namespace Galmelia.Tests.Monitoring
                 Assert.Equal(Path.Combine("/opt/rccl", "RCCL.exe"), settings.TargetApplicationName);
                 FolderInboxSettings folder = settings.InboxFolders[0];
                 Assert.Equal(m_Dir, folder.Path);
+                Assert.Equal(Path.Combine("/opt/rccl-lm", "RCCL.exe"), new MonitoringInstanceSettings(
+                    "<Instance><TargetApp><Name>RCCL.exe</Name><Registry>HKEY_LOCAL_MACHINE\\" + key + "\\Target</Registry></TargetApp><InboxesListing /></Instance>").TargetApplicationName);
 
                 InboxFolderMonitor monitor = new InboxFolderMonitor(folder.InboxName, folder.Path, folder.Filters);
                 File.WriteAllText(Path.Combine(m_Dir, "a.dat"), "");
@@ -226,6 +236,7 @@ namespace Galmelia.Tests.Monitoring
             finally
             {
                 Registry.CurrentUser.DeleteSubKeyTree(@"Software\iVATTests");
+                Registry.LocalMachine.DeleteSubKeyTree(@"Software\iVATTests");
             }
         }
     }

@@ -53,7 +53,7 @@ namespace Galmelia.Monitoring.Inbox
     }
 
 	/// <summary>
-	/// Masks password keys for logging; currently not called within this class.
+	/// Masks password keys for logging.
 	/// </summary>
 	private string ClearConnectionString()
     {
@@ -97,8 +97,9 @@ namespace Galmelia.Monitoring.Inbox
             return false;
         }
       }
-      catch (System.Data.SqlClient.SqlException)
+      catch (System.Data.SqlClient.SqlException exception)
       {
+        m_TraceSource.TraceEvent(System.Diagnostics.TraceEventType.Error, 0, "Inbox " + m_monitorName + " could not be read from " + ClearConnectionString() + ": " + exception.Message);
         return false;
       }
 

@@ -193,7 +193,7 @@ namespace Galmelia.Monitoring.Inbox
                         }
                     }
 
-                    if (inboxWithDataFound)
+                    if (inboxWithDataFound && !m_MonitoringHasBeenStopped)
                     {
                         lock (m_TargetApplicationFaçadeLock)
                         {
@@ -213,8 +213,8 @@ namespace Galmelia.Monitoring.Inbox
         }
     
         /// <summary>
-        /// Settings that fail to build a monitor, such as a missing folder, are skipped silently
-        /// and give no InboxMonitorFailed event.
+        /// Settings that fail to build a monitor, such as a missing folder, are skipped with an
+        /// error in the trace; the constructor runs before anyone can handle InboxMonitorFailed.
         /// </summary>
         private void CreateMonitors()
         {
@@ -233,9 +233,9 @@ namespace Galmelia.Monitoring.Inbox
                     // files present at start or missed by the watcher.
                     m_SynchronousMonitorsList.Add(newMonitoringInbox);
                 }
-                catch(Exception)
+                catch(Exception exception)
                 {
-                    
+                    m_TraceSource.TraceEvent(TraceEventType.Error, 0, "Inbox folder " + instnaceSetting.InboxName + " is not monitored: " + exception.Message);
                 }
             }
 
@@ -246,9 +246,9 @@ namespace Galmelia.Monitoring.Inbox
                     InboxDatabaseMonitor newMonitoringInbox = new InboxDatabaseMonitor(inboxSetting.InboxName, inboxSetting.ConnectionString, inboxSetting.InboxDBTableName);
                     m_SynchronousMonitorsList.Add(newMonitoringInbox);
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
-                   
+                    m_TraceSource.TraceEvent(TraceEventType.Error, 0, "Database inbox " + inboxSetting.InboxName + " is not monitored: " + exception.Message);
                 }
             }
 
@@ -271,11 +271,11 @@ namespace Galmelia.Monitoring.Inbox
 
         public void StopMonitoring()
         {
-            // The flag is read outside the lock, so two concurrent callers may both enter and
-            // raise MonitoringStopped twice.
-            if (!m_MonitoringHasBeenStopped)
+            // The flag is read inside the lock, so of two concurrent callers only the first stops
+            // the monitors and raises MonitoringStopped.
+            lock (m_StopMonitorsLock)
             {
-                lock (m_StopMonitorsLock)
+                if (!m_MonitoringHasBeenStopped)
                 {
                     foreach (IAsynchronousInboxMonitor aMonitor in m_AsynchronousMonitorsList)
                     {
@@ -298,8 +298,8 @@ namespace Galmelia.Monitoring.Inbox
                             }
                         }
                     }
-                    // Disposing the timer does not wait for a poll already running, so a poll may
-                    // still start the target application after this point.
+                    // Disposing the timer does not wait for a poll already running; that poll sees
+                    // the flag below and no longer starts the target application.
                     m_PollSynchronousInboxesTimer.Dispose();
                     m_MonitoringHasBeenStopped = true;
                     

@@ -204,8 +204,7 @@ namespace Galmelia.Monitoring.Inbox
             List<FolderInboxSettings>  folderInboxSettings = new List<FolderInboxSettings>();
             try
             {
-                // GetSettingNodes uses "//", so it matches these elements anywhere in the
-                // document, not only under InboxesListing.
+                // GetSettingNodes matches only the elements directly under InboxesListing.
                 XmlNodeList folders = GetSettingNodes("InboxFolder");
                 if (folders != null)
                 {
@@ -226,9 +225,9 @@ namespace Galmelia.Monitoring.Inbox
                                 string registryKey = registryNode.InnerText;
                                 int keyPos = registryKey.LastIndexOf("\\");
                                 // With no backslash keyPos is -1, so the whole text becomes the
-                                // value name and the next Substring call throws.
+                                // value name, read from the hive's root key.
                                 string registryKeyName = registryKey.Substring(keyPos + 1, registryKey.Length - keyPos - 1);
-                                registryKey = registryKey.Substring(0, keyPos);
+                                registryKey = registryKey.Substring(0, Math.Max(keyPos, 0));
                                 path = GetStringSetting(registryKey, registryKeyName);
                             }
                             
@@ -303,7 +302,7 @@ namespace Galmelia.Monitoring.Inbox
                                 string registryWay = registryNode.InnerText;
                                 int keyPos = registryWay.LastIndexOf("\\");
                                 string registryKeyName = registryWay.Substring(keyPos + 1, registryWay.Length - keyPos - 1);
-                                registryWay = registryWay.Substring(0, keyPos);
+                                registryWay = registryWay.Substring(0, Math.Max(keyPos, 0));
                                 connString = GetStringSetting(registryWay, registryKeyName);
                             }
                             if (connString == string.Empty)
@@ -353,7 +352,7 @@ namespace Galmelia.Monitoring.Inbox
             XmlNode inboxesListingNode = m_SettingsXml.SelectSingleNode("/Instance/InboxesListing");
             if (inboxesListingNode != null)
             {
-                return inboxesListingNode.SelectNodes("//" + nodeName);
+                return inboxesListingNode.SelectNodes("./" + nodeName);
             }
             else
             {
@@ -373,14 +372,15 @@ namespace Galmelia.Monitoring.Inbox
             if (keyNameEx.StartsWith("HKEY_CURRENT_USER"))
             {
                 // Only HKEY_CURRENT_USER is recognised, and every other key is opened under
-                // HKEY_LOCAL_MACHINE with the name unchanged. Keys are opened for writing, so
-                // read-only access fails.
+                // HKEY_LOCAL_MACHINE, without its HKEY_LOCAL_MACHINE prefix. Keys are opened for
+                // reading only.
                 keyName = keyName.Replace("HKEY_CURRENT_USER\\", string.Empty);
-                key = Registry.CurrentUser.OpenSubKey(keyName, true);
+                key = Registry.CurrentUser.OpenSubKey(keyName, false);
             }
             else
             {
-                key = Registry.LocalMachine.OpenSubKey(keyName, true);
+                keyName = keyName.Replace("HKEY_LOCAL_MACHINE\\", string.Empty);
+                key = Registry.LocalMachine.OpenSubKey(keyName, false);
             }
             try
             {

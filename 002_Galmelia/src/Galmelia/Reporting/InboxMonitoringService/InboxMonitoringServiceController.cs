@@ -17,6 +17,7 @@ namespace Galmelia.Reporting.InboxMonitoringService
 		
 		private bool m_MonitoringServiceStopping;
 		private bool m_InboxMonitorsManagerStopped;
+		private int m_StoppedInstances;
 
 		public InboxMonitoringServiceController(IMonitoringService monitoringService)
 		{
@@ -45,8 +46,8 @@ namespace Galmelia.Reporting.InboxMonitoringService
 		{
 			try
 			{
-				// An exception stops the loop, so later instances are never started, and the
-				// service is asked to stop.
+				// An exception stops the loop, so later instances are never started; the started
+				// ones are stopped and the exception fails the service's start.
 				foreach (IMonitoringInstance monitoringInstance in m_MonitoringManager.MonitoringInstances)
 				{
 					// Handlers are attached before StartMonitoring so that a stop raised while the
@@ -59,7 +60,8 @@ namespace Galmelia.Reporting.InboxMonitoringService
 			catch (Exception exception)
 			{
                 m_TraceSource.TraceEvent(TraceEventType.Error, 0, "Failed to start monitoring instance " + exception.Message);
-				m_MonitoringService.Stop();
+				StopMonitoringService(this, EventArgs.Empty);
+				throw;
 			}
         }
 
@@ -86,9 +88,9 @@ namespace Galmelia.Reporting.InboxMonitoringService
 
 		private void InboxMonitoringStopped(object sender, MonitoringStoppedEventArgs e)
 		{
-			// After any instance reports it has stopped, a later service stop request skips
+			// Once every instance reports it has stopped, a later service stop request skips
 			// stopping the instances.
-			m_InboxMonitorsManagerStopped = true;
+			m_InboxMonitorsManagerStopped = System.Threading.Interlocked.Increment(ref m_StoppedInstances) >= m_MonitoringManager.MonitoringInstances.Count;
 			
 			if (!m_MonitoringServiceStopping)
 			{
