@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Http;
 using System.Runtime.Remoting.Channels.Tcp;
 using System.Threading;
 using Galmelia.Monitoring.HealthCheck;
@@ -36,7 +37,8 @@ namespace Galmelia.Tests.HealthCheck
 
             public override IServiceHealthChecker StartSearchForWindowsServiceHealthChecker(string address, string checkerName)
             {
-                Checker = base.StartSearchForWindowsServiceHealthChecker(address, checkerName);
+                try { Checker = base.StartSearchForWindowsServiceHealthChecker(address, checkerName); }
+                catch (Exception) { Seen.Failed.Set(); throw; }
                 Checker.OnHealthCheckerStopped += Seen.OnStopped;
                 Checker.OnHealthCheckerTimeOut += Seen.OnTimeOut;
                 Seen.Found.Set();
@@ -47,6 +49,7 @@ namespace Galmelia.Tests.HealthCheck
         private class Events : MarshalByRefObject
         {
             public readonly ManualResetEvent Found = new ManualResetEvent(false);
+            public readonly ManualResetEvent Failed = new ManualResetEvent(false);
             public readonly ManualResetEvent Stopped = new ManualResetEvent(false);
             public readonly ManualResetEvent TimedOut = new ManualResetEvent(false);
 
@@ -93,6 +96,32 @@ namespace Galmelia.Tests.HealthCheck
                 Assert.True(disabled.Seen.Found.WaitOne(10000));
                 Assert.IsType<WindowsServiceHealthCheckerDisabled>(disabled.Checker);
                 Assert.False(disabled.Seen.TimedOut.WaitOne(1500));
+            }
+        }
+
+        [Fact]
+        public void SearchWhereNothingListensLetsALaterSearchFindTheChecker()
+        {
+            int port = EngineServiceHost.FreePort();
+            // Over HTTP the refused connection is a socket error (WebException), not a RemotingException.
+            string address = "http://127.0.0.1:" + port + "/WindowsServiceHealthCheckerFactory";
+            WatchingSearcher searcher = new WatchingSearcher();
+            WindowsServiceHealthCheckerClient client = new WindowsServiceHealthCheckerClient(searcher);
+            client.StartHealthChecker(address, "Inbox Monitoring", 1000);
+            Assert.True(searcher.Seen.Failed.WaitOne(10000));
+
+            using (ConfiguredDomain host = new ConfiguredDomain(Config))
+            {
+                host.Domain.SetData("port", port);
+                host.Run(() =>
+                {
+                    ChannelServices.RegisterChannel(new HttpChannel(new Hashtable { { "port", AppDomain.CurrentDomain.GetData("port") }, { "bindTo", "127.0.0.1" } }, null, null), false);
+                    RemotingServices.Marshal(new WindowsServiceHealthCheckerFactory(), "WindowsServiceHealthCheckerFactory");
+                });
+                for (int i = 0; i < 20 && !searcher.Seen.Found.WaitOne(500); i++)
+                    client.PulseHealthChecker();
+                Assert.True(searcher.Seen.Found.WaitOne(0));
+                Assert.True(searcher.Seen.TimedOut.WaitOne(5000));
             }
         }
     }

@@ -90,10 +90,17 @@ namespace Galmelia.Monitoring.HealthCheck.Client
 		private void HookUpWindowsServiceHealthCheckerCompleted(IAsyncResult ar)
 		{
 			
-			// If the search threw, EndInvoke rethrows here on the pool thread and the flag stays
-			// set, so no later search starts.
-			m_ServiceHealthChecker = m_HookUpWindowsServiceHealthChecker.EndInvoke(ar);              
-			m_ServiceHealthChecker.Start(m_timeOut);
+			// If the search threw, EndInvoke rethrows here on the pool thread; no checker is kept
+			// and the flag is cleared, so the next call starts a new search.
+			try
+			{
+				m_ServiceHealthChecker = m_HookUpWindowsServiceHealthChecker.EndInvoke(ar);              
+				m_ServiceHealthChecker.Start(m_timeOut);
+			}
+			catch (Exception)
+			{
+				m_ServiceHealthChecker = null;
+			}
 			m_HealthCheckerSearchIsRunning = false;
 			
 		}
