@@ -57,7 +57,10 @@ namespace Galmelia.Monitoring.HealthCheck
 		public virtual void Start(int timeOut)
 		{            
 			m_LifeBeatReceived = false;
-			m_Timer = new Timer(TimerTick, null, timeOut, timeOut);
+			lock (m_LifeBeatMonitoredLock)
+			{
+				m_Timer = new Timer(TimerTick, null, timeOut, timeOut);
+			}
 		}
 
 
@@ -71,29 +74,32 @@ namespace Galmelia.Monitoring.HealthCheck
 
 		public virtual void Stop()
 		{
-			// The null check makes a second Stop a no-op, so the stopped event fires only once.
-			if (m_Timer != null)
+			// StopTimer finds no timer on a second Stop, so the stopped event fires only once.
+			if (StopTimer())
 			{
-
-				StopTimer();
 
 				if (OnHealthCheckerStopped != null)
 					OnHealthCheckerStopped(this);
 			}
 		}
 
-		private void StopTimer()
+		private bool StopTimer()
 		{
-			m_Timer.Dispose();
-			m_Timer = null;
+			lock (m_LifeBeatMonitoredLock)
+			{
+				if (m_Timer == null)
+					return false;
+
+				m_Timer.Dispose();
+				m_Timer = null;
+				return true;
+			}
 		}
 
 		public virtual void StopWithError(string errorMessage)
 		{
-			if (m_Timer != null)
+			if (StopTimer())
 			{
-				StopTimer();
-
 				if (OnHealthCheckerStopped != null)
 					OnHealthCheckerStopped(this);
 			}
@@ -120,10 +126,16 @@ namespace Galmelia.Monitoring.HealthCheck
 
 			if (!lifeBeatReceived)
 			{
-				// No lock covers m_Timer, so Stop running at the same moment can race with this
-				// disposal.
-				m_Timer.Dispose();
-				m_Timer = null;
+				// The lock lets only one of this tick and Stop dispose the timer; a tick that finds
+				// it already stopped raises no timeout.
+				lock (m_LifeBeatMonitoredLock)
+				{
+					if (m_Timer == null)
+						return;
+
+					m_Timer.Dispose();
+					m_Timer = null;
+				}
 
 				if (OnHealthCheckerTimeOut != null)
 					OnHealthCheckerTimeOut(this);
