@@ -38,7 +38,10 @@ namespace Galmelia.Monitoring.HealthCheck
 
 		public virtual void Add(IServiceHealthChecker serviceHealthChecker)
 		{
-			m_HealthCheckersList.Add(serviceHealthChecker);
+			lock (m_HealthCheckersList)
+			{
+				m_HealthCheckersList.Add(serviceHealthChecker);
+			}
 
 			serviceHealthChecker.OnHealthCheckerTimeOut += new HealthCheckerTimeOut(ServicesHealthCheckerTimeOut);
 			serviceHealthChecker.OnHealthCheckerStopped += new HealthCheckerStopped(ServicesHealthCheckerStopped);
@@ -56,12 +59,18 @@ namespace Galmelia.Monitoring.HealthCheck
 		/// </summary>
 		private void ServicesHealthCheckerStopped(IServiceHealthChecker sender)
 		{
-			m_HealthCheckersList.Remove(sender);
+			lock (m_HealthCheckersList)
+			{
+				m_HealthCheckersList.Remove(sender);
+			}
 		}
 
 		private void ServicesHealthCheckerTimeOut(IServiceHealthChecker sender)
 		{
-			m_HealthCheckersList.Remove(sender);
+			lock (m_HealthCheckersList)
+			{
+				m_HealthCheckersList.Remove(sender);
+			}
 		}
 
 		#endregion
