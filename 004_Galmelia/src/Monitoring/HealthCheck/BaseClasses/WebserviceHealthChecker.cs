@@ -24,6 +24,8 @@ namespace Galmelia.Monitoring.HealthCheck.BaseClasses
 		private readonly ExecuteWebserviceCall m_ExecuteWebServiceCall;
 
 		private Timer m_Timer;
+		private bool m_Stopped;
+		private readonly object m_TimerLock = new object();
 
 		private int m_TimeOut;
 
@@ -71,6 +73,7 @@ namespace Galmelia.Monitoring.HealthCheck.BaseClasses
 		public void Start(int timeOut)
 		{
 			m_TimeOut = timeOut;
+			m_Stopped = false;
 			m_Timer = new Timer(TimerTick, null, timeOut, timeOut);
 		}
 
@@ -124,14 +127,22 @@ namespace Galmelia.Monitoring.HealthCheck.BaseClasses
 				return;
 			}
 
-			m_Timer = new Timer(TimerTick, null, m_TimeOut, m_TimeOut);
+			lock (m_TimerLock)
+			{
+				// A Stop from another thread during the call leaves the checker stopped.
+				if (!m_Stopped)
+					m_Timer = new Timer(TimerTick, null, m_TimeOut, m_TimeOut);
+			}
 		}
 		private void StopTimer()
 		{
-			if (m_Timer != null)
+			lock (m_TimerLock)
 			{
-				m_Timer.Dispose();
-				m_Timer = null;
+				if (m_Timer != null)
+				{
+					m_Timer.Dispose();
+					m_Timer = null;
+				}
 			}
 		}
 
@@ -145,7 +156,11 @@ namespace Galmelia.Monitoring.HealthCheck.BaseClasses
 
 		public void Stop()
 		{
-			StopTimer();
+			lock (m_TimerLock)
+			{
+				m_Stopped = true;
+				StopTimer();
+			}
 
 			if (OnHealthCheckerStopped != null)
 				OnHealthCheckerStopped(this);
