@@ -41,6 +41,12 @@ namespace Galmelia.Tests.Data
                 DataSet set = new DataSet();
                 helper.FillDataSet("SELECT ID, Name FROM Items WHERE ID >= @From ORDER BY ID", new ArrayList { helper.CreateDbDataParameter("@From", DbType.Int32, 1) }, set);
                 Assert.Equal(new object[] { 1, "one", 2, "two" }, set.Tables[0].Rows.Cast<DataRow>().SelectMany(row => row.ItemArray));
+
+                // A name used twice is rewritten in both places; a value is sent as its declared type.
+                set = new DataSet();
+                helper.FillDataSet("SELECT Name FROM Items WHERE ID = :ID OR ID + 1 = :ID ORDER BY ID", new ArrayList { helper.CreateDbDataParameter(":ID", DbType.Int32, 2) }, set);
+                Assert.Equal(new object[] { "one", "two" }, set.Tables[0].Rows.Cast<DataRow>().Select(row => row[0]));
+                Assert.Equal("42", helper.ExecuteScalar("SELECT @Code", new ArrayList { helper.CreateDbDataParameter("@Code", DbType.String, 42) }));
             }
         }
 

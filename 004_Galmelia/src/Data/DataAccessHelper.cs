@@ -162,7 +162,7 @@ namespace Galmelia.Data
             switch (this._databaseType)
             {
                 case Enums.DatabaseType.dt_Access:
-                    parameter = new System.Data.OleDb.OleDbParameter(parameterName, parameterType);
+                    parameter = new System.Data.OleDb.OleDbParameter { ParameterName = parameterName, DbType = parameterType };
                     if (dataLength > 0)
                     {
                         parameter.Size = dataLength;
@@ -171,7 +171,7 @@ namespace Galmelia.Data
 
                     break;
                 case Enums.DatabaseType.dt_SqlServer:
-                    parameter = new System.Data.SqlClient.SqlParameter(parameterName, parameterType);
+                    parameter = new System.Data.SqlClient.SqlParameter { ParameterName = parameterName, DbType = parameterType };
                     if (dataLength > 0)
                     {
                         parameter.Size = dataLength;
@@ -180,7 +180,7 @@ namespace Galmelia.Data
 
                     break;
                 case Enums.DatabaseType.dt_Oracle:
-                    parameter = ((IDbDataParameter)(new System.Data.OracleClient.OracleParameter(parameterName, parameterType)));
+                    parameter = ((IDbDataParameter)(new System.Data.OracleClient.OracleParameter { ParameterName = parameterName, DbType = parameterType }));
                     if (dataLength > 0)
                     {
                         parameter.Size = dataLength;
@@ -252,16 +252,18 @@ namespace Galmelia.Data
         {
             if (this._databaseType == Enums.DatabaseType.dt_SqlServer)
             {
-                SqlBulkCopy bulkCopy = new SqlBulkCopy(this._connectionstring);
-                bulkCopy.BatchSize = aDataTable.Rows.Count;
-                bulkCopy.DestinationTableName = destinationTable;
-
-                foreach (DataColumn column in aDataTable.Columns)
+                using (SqlBulkCopy bulkCopy = new SqlBulkCopy(this._connectionstring))
                 {
-                    bulkCopy.ColumnMappings.Add(column.ColumnName, column.ColumnName);
-                }
+                    bulkCopy.BatchSize = aDataTable.Rows.Count;
+                    bulkCopy.DestinationTableName = destinationTable;
 
-                bulkCopy.WriteToServer(aDataTable);
+                    foreach (DataColumn column in aDataTable.Columns)
+                    {
+                        bulkCopy.ColumnMappings.Add(column.ColumnName, column.ColumnName);
+                    }
+
+                    bulkCopy.WriteToServer(aDataTable);
+                }
             }
             else
             {
@@ -530,7 +532,7 @@ namespace Galmelia.Data
 
             object identity = this.ExecuteScalar(identityQuery, null);
 
-            if (identity != null)
+            if (identity != null && identity != DBNull.Value)
             {
                 // Returns -1 when the query yields no value. Int32.Parse throws if the identity
                 // exceeds the int range.
@@ -592,9 +594,8 @@ namespace Galmelia.Data
         }
 
         /// <summary>
-        /// The query is rewritten only when the name appears in it. Because the search restarts at
-        /// the name's last character, a repeated name gives no match at position 0, so a name used
-        /// twice leaves both the query and the parameter unchanged.
+        /// The query is rewritten only when the name appears in it; every occurrence of the name is
+        /// replaced.
         /// </summary>
         private void FormatQueryParameter(ref string query, IDbDataParameter queryParameter)
         {
@@ -607,13 +608,8 @@ namespace Galmelia.Data
             {
                 if (query.IndexOf(originalParamName) >= 0)
                 {
-                    string substring = query.Substring(query.IndexOf(originalParamName) + originalParamName.Length - 1);
-
-                    if (substring.IndexOf(originalParamName) <= 0)
-                    {
-                        query = query.Replace(originalParamName, formattedParamName);
-                        queryParameter.ParameterName = formattedParamName;
-                    }
+                    query = query.Replace(originalParamName, formattedParamName);
+                    queryParameter.ParameterName = formattedParamName;
                 }
             }
         }

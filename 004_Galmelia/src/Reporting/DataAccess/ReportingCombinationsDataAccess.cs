@@ -48,7 +48,7 @@ namespace Galmelia.Reporting.DataAccess
                 string whereFilter = "select * from ReportingCombinations where UserID in (" + reporterIds + ") ";
                 ArrayList dbParameters = new ArrayList();
                 //Always apply filters, however be sure to apply this filter after the above built whereFilter variable so we have all where properly built
-                dbParameters.Add(dbHelper.CreateDbDataParameter("UserId", DbType.Int32, reporterIds));
+                dbParameters.Add(dbHelper.CreateDbDataParameter("UserId", DbType.String, reporterIds));
 
                 //only include filter values if a non null filter is supplied
                 if (filter != null)
