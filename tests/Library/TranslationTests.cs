@@ -58,6 +58,10 @@ namespace Galmelia.Tests.Library
             Assert.Equal(LanguageValue.taDutch, new Language("nl-BE").Value);
             Assert.Equal(LanguageValue.taGreek, new Language(new Language(LanguageValue.taGreek).ValueCode).Value);
             Assert.Equal(LanguageValue.taGreek, IsoLanguageConverter.ConvertToGalmeliaLanguage("el"));
+            Assert.Equal(LanguageValue.taSwedish, IsoLanguageConverter.ConvertToGalmeliaLanguage("sv"));
+            Assert.Equal(LanguageValue.taCzech, IsoLanguageConverter.ConvertToGalmeliaLanguage("cs"));
+            Assert.Equal(new[] { LanguageValue.taDanish, LanguageValue.taGreek, LanguageValue.taSwedish, LanguageValue.taEstonian, LanguageValue.taSlovenian, LanguageValue.taCzech },
+                new[] { "da-DK", "el-GR", "sv-SE", "et-EE", "sl-SI", "cs-CZ" }.Select(code => new Language(code).Value).ToArray());
             Assert.Equal("Frans", new Language(LanguageValue.taFrench).AsText(file, LanguageValue.taDutch));
             DataRowView french = ((DataView)LanguageList.GetListInOwnLanguage(file, LanguageValue.taEnglish, true, true))
                 .Cast<DataRowView>().Single(row => (string)row["LanguageIndex"] == "1");

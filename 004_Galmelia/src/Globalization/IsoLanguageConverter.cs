@@ -10,8 +10,8 @@ namespace Galmelia.Globalization
     {
         public static LanguageValue ConvertToGalmeliaLanguage(string languageCode)
         {
-            // languageCode must not be null, since ToUpper would throw.
-            switch(languageCode.ToUpper())
+            // languageCode must not be null, since ToUpperInvariant would throw.
+            switch(languageCode.ToUpperInvariant())
             {
                     
                 case "NL":
@@ -55,6 +55,10 @@ namespace Galmelia.Globalization
                 case "SE":
                     return LanguageValue.taSwedish;
                    
+                // SV is accepted as well as SE, so both give Swedish.
+                case "SV":
+                    return LanguageValue.taSwedish;
+                   
                 case "BG":
                     return LanguageValue.taBulgarian;
                    
@@ -87,6 +91,10 @@ namespace Galmelia.Globalization
                     return LanguageValue.taSlovenian;
                    
                 case "CZ":
+                    return LanguageValue.taCzech;
+                   
+                // CS is accepted as well as CZ, so both give Czech.
+                case "CS":
                     return LanguageValue.taCzech;
                     
                 case "MT":
