@@ -211,6 +211,7 @@ namespace Galmelia.Globalization
         /// </summary>
         private LanguageValue CodeToLanguageValue(string languageCode)
         {
+            languageCode = languageCode.ToUpperInvariant();
             if(languageCode.ToUpper() == "NL")
                 return LanguageValue.taDutch;
             if(languageCode.ToUpper() == "FR")
@@ -223,20 +224,20 @@ namespace Galmelia.Globalization
                 return LanguageValue.taItalian;
             if(languageCode.ToUpper() == "ES")
                 return LanguageValue.taSpanish;
-            if(languageCode.ToUpper() == "GR")
+            if(languageCode.ToUpper() == "GR" || languageCode.ToUpper() == "EL")
                 return LanguageValue.taGreek;
-            if(languageCode.ToUpper() == "DK")
+            if(languageCode.ToUpper() == "DK" || languageCode.ToUpper() == "DA")
                 return LanguageValue.taDanish;
             // Finnish accepts both "FI" and "SU". ValueCode only ever produces "FI".
             if (languageCode.ToUpper() == "FI" || languageCode.ToUpper() == "SU")
                 return LanguageValue.taFinnish;
-            if(languageCode.ToUpper() == "SE")
+            if(languageCode.ToUpper() == "SE" || languageCode.ToUpper() == "SV")
                 return LanguageValue.taSwedish;
             if(languageCode.ToUpper() == "PT")
                 return LanguageValue.taPortuguese;
             if(languageCode.ToUpper() == "BG")
                 return LanguageValue.taBulgarian;
-            if(languageCode.ToUpper() == "EE")
+            if(languageCode.ToUpper() == "EE" || languageCode.ToUpper() == "ET")
                 return LanguageValue.taEstonian;
             if(languageCode.ToUpper() == "HU")
                 return LanguageValue.taHungarian;
@@ -250,15 +251,12 @@ namespace Galmelia.Globalization
                 return LanguageValue.taRumanian;
             if(languageCode.ToUpper() == "SK")
                 return LanguageValue.taSlovakian;
-            if(languageCode.ToUpper() == "SI")
+            if(languageCode.ToUpper() == "SI" || languageCode.ToUpper() == "SL")
                 return LanguageValue.taSlovenian;
-            if(languageCode.ToUpper() == "CZ")
+            if(languageCode.ToUpper() == "CZ" || languageCode.ToUpper() == "CS")
                 return LanguageValue.taCzech;
             if(languageCode.ToUpper() == "MT")
                 return LanguageValue.taMaltese;
-            // A CultureInfo ISO name for Greek ("el"), Danish ("da"), Swedish ("sv"), Estonian
-            // ("et"), Slovenian ("sl") or Czech ("cs") matches none of these codes and ends up as
-            // English.
             if(languageCode.ToUpper() == "TR")
                 return LanguageValue.taTurkish;
 
