@@ -51,6 +51,12 @@ namespace Galmelia.Tests.Build
             IncrementBuildNumberTask task = new IncrementBuildNumberTask { BuildEngine = new BuildEngine(), AssemblyInfoPath = AssemblyInfo("2.4.17.9") };
             Assert.True(task.Execute());
             Assert.Equal("2.4.17.10", Versions(task.AssemblyInfoPath));
+
+            // A commented sample attribute before the real one, as in the default AssemblyInfo.cs, is skipped.
+            File.WriteAllText(task.AssemblyInfoPath, "// [assembly: AssemblyVersion(\"1.0.*\")]\n" + File.ReadAllText(task.AssemblyInfoPath));
+            Assert.True(task.Execute());
+            Assert.Equal("2.4.17.11", Versions(task.AssemblyInfoPath));
+            Assert.StartsWith("// [assembly: AssemblyVersion(\"1.0.*\")]\n", File.ReadAllText(task.AssemblyInfoPath));
         }
 
         [Fact]

@@ -35,6 +35,7 @@ namespace Galmelia.Build
 			int num = GetPartOfVersionNumber("PrivateNumber");
 			num++;
 			m_AssemblyVersionAsString = $"{GetPartOfVersionNumber("MajorNumber")}.{GetPartOfVersionNumber("MinorNumber")}.{GetPartOfVersionNumber("BuildNumber")}.{num}";
+			m_VersionMatch = new AssemblyVersion(m_AssemblyVersionAsString).m_VersionMatch;
 		}
 
 		public override string ToString()
