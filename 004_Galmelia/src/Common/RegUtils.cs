@@ -14,13 +14,15 @@ namespace Galmelia.Common
 		{
 			try
 			{
-				RegistryKey registryKey = RootKey.OpenSubKey(RegPath, writable: true);
-				if (registryKey != null)
+				using (RegistryKey registryKey = RootKey.OpenSubKey(RegPath, writable: true))
 				{
-					registryKey.SetValue(KeyName, KeyValue);
-					return true;
+					if (registryKey != null)
+					{
+						registryKey.SetValue(KeyName, KeyValue);
+						return true;
+					}
+					return false;
 				}
-				return false;
 			}
 			catch
 			{
