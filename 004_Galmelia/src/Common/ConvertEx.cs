@@ -102,12 +102,12 @@ namespace Galmelia.Common
 		public static string DecodeXMLData(string xmlData)
 		{
 			string text = xmlData;
-			// The ampersand is decoded first, so "&amp;lt;" turns into "<" instead of "&lt;".
-			text = text.Replace("&amp;", "&");
+			// The ampersand is decoded last, so "&amp;lt;" turns into "&lt;" instead of "<".
 			text = text.Replace("&lt;", "<");
 			text = text.Replace("&gt;", ">");
 			text = text.Replace("&quot;", "\"");
 			text = text.Replace("&apos;", "'");
+			text = text.Replace("&amp;", "&");
 			return text;
 		}
 	}
