@@ -33,6 +33,9 @@ namespace Galmelia.Diagnostics
         private void WriteDateTimeToOutput()
         {
             Writer.Write(FormatDateTimeString());
+            // Cleared here, before the base class writes the indent through Write, so that a line
+            // gets one timestamp.
+            newLine = false;
             
         }
 
